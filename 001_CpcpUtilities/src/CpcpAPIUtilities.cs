@@ -454,9 +454,12 @@ namespace CpcpUtilities
             localUnicastAddressCollection = adapter.GetIPProperties().UnicastAddresses;
             foreach (System.Net.NetworkInformation.UnicastIPAddressInformation uniCast in localUnicastAddressCollection)
             {
-                // Each pass overwrites netmask, so the result is the mask of the last unicast
-                // address in the collection, IPv6 entries included.
-                netmask = uniCast.IPv4Mask.ToString();
+                // The mask of the first IPv4 address, the one GetIpV4AddressFromInterface gives.
+                if (uniCast.Address.AddressFamily.Equals(AddressFamily.InterNetwork))
+                {
+                    netmask = uniCast.IPv4Mask.ToString();
+                    break;
+                }
             }
 
             return netmask;

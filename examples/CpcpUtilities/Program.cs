@@ -1,0 +1,25 @@
+// Example: lists the adapters that CommChannelUtilities.GetChannelList gives for a selection type.
+// CpcpUtilitiesExample.exe [Automatic|Wired|Wireless|OneOf|Serial|Wwan|...] [ip address]
+using System;
+using CpcpAPI;
+using CpcpUtilities;
+
+class Program
+{
+    static int Main(string[] args)
+    {
+        var selection = (CommChannelSelectionType)Enum.Parse(typeof(CommChannelSelectionType), args.Length > 0 ? args[0] : "Automatic", true);
+        string ip = args.Length > 1 ? args[1] : null;
+        Console.WriteLine("Selection " + selection + (CommChannelUtilities.IsChannelSelectionTypeValid(selection) ? "" : " (not a valid selection)"));
+        foreach (var adapter in CommChannelUtilities.GetChannelList(selection, ip))
+        {
+            Console.WriteLine("{0} [{1}] IPv4 {2} prefix {3} netmask {4}",
+                adapter.Name,
+                CommChannelUtilities.GetChannelTypeFromInterface(adapter),
+                CommChannelUtilities.GetIpV4AddressFromInterface(adapter),
+                CommChannelUtilities.GetIpV4SubnetPrefixFromInterface(adapter),
+                CommChannelUtilities.GetNetMaskFromInterface(adapter));
+        }
+        return 0;
+    }
+}
