@@ -1641,8 +1641,7 @@ namespace DataCabinetOnlineSDK {
                     NameValueCollection ps = new NameValueCollection();
                     rVal = getServerInfo(path, ps, doc);
                     // When the schedule cannot be fetched or parsed, E_SEVER_MAINTENANCE is
-                    // assigned, but the next line overwrites it with SUCCESS. Callers must check
-                    // whether MainteDoc is null to know whether a document was loaded.
+                    // returned and MainteDoc is null.
                     if (!rVal)
                     {
                         dcoRes = DcoResponse.ResCode.E_SEVER_MAINTENANCE;
@@ -1651,8 +1650,8 @@ namespace DataCabinetOnlineSDK {
                     else
                     {
                         MainteDoc = doc;
+                        dcoRes = DcoResponse.ResCode.SUCCESS;
                     }
-                    dcoRes = DcoResponse.ResCode.SUCCESS;
                 }
                 catch (System.Net.WebException e)
                 {

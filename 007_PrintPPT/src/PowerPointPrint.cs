@@ -22,10 +22,8 @@ namespace PrintPPT
             {
                 // Failure to create the COM server is reported as RuntimeException, so Main maps
                 // it to exit code 4 instead of -1.
-                pptApplication =
-                    (PP.Application)Activator.CreateInstance(
-                        System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(
-                            new Guid("{91493441-5A91-11CF-8700-00AA0060263B}")));
+                // Application is a CoClass interface: new starts the COM server on Windows.
+                pptApplication = new PP.Application();
             }
             catch
             {
@@ -64,13 +62,15 @@ namespace PrintPPT
                     // Close must run before ReleaseComObject, because the reference is unusable
                     // once released.
                     pptPresentation.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pptPresentation);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pptPresentation))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pptPresentation);
                     pptPresentation = null;
                 }
 
                 if (pptPresentations != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pptPresentations);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pptPresentations))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pptPresentations);
                     pptPresentations = null;
                 }
 
@@ -79,7 +79,8 @@ namespace PrintPPT
                     // Quit runs even when opening or printing failed, so a failed run does not
                     // leave the application running.
                     pptApplication.Quit();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pptApplication);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pptApplication))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pptApplication);
                     pptApplication = null;
                 }
             }
