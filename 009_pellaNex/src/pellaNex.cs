@@ -1,5 +1,5 @@
 using System;
-using SFW = SoftDssWrapper;
+using SFW = Sharp.JALMETRA.SoftDSS;
 using System.IO;
 using System.Runtime;
 using System.Diagnostics;
@@ -27,7 +27,7 @@ namespace pellaNex
         /// message. A null [0] or [1] leaves that tag empty, so "--- Start Main" lines carry only
         /// time, pid and text.
         /// </summary>
-        public void pellaNex_StatusMessage(object[] paramArray)
+        public void pellaNex_StatusMessage(params object[] paramArray)
         {
 
             string strMode = string.Empty;

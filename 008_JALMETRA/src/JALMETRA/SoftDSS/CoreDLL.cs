@@ -516,7 +516,7 @@ namespace JALMETRA.SoftDSS
 	    
             // 이전 모든 파일 이름 바꾸기.. 이름 순서대로 되어있으니.. [굳]
             prevPreviewDir = getPreviewImageDir(pJobParam);
-            files = Directory.GetFiles(prevPreviewDir);
+            files = getFilesInNameOrder(prevPreviewDir);
 
             // Pages after the removed one are renamed one number down. This indexes the GetFiles
             // result as if it were sorted by page number. Example: after deleting page 3 from five
@@ -665,7 +665,7 @@ namespace JALMETRA.SoftDSS
 
             // 이전 모든 파일 이름 바꾸기.. 이름 순서대로 되어있으니.. [굳]
             prevPreviewDir = getPreviewImageDir(pJobParam);
-            files = Directory.GetFiles(prevPreviewDir);
+            files = getFilesInNameOrder(prevPreviewDir);
 
             String physicalIndono;
             String srcFileName;
@@ -754,7 +754,7 @@ namespace JALMETRA.SoftDSS
 
 
             string prevPreviewDir = getPreviewImageDir(pJobParam);
-            files = Directory.GetFiles(prevPreviewDir);
+            files = getFilesInNameOrder(prevPreviewDir);
 
             // Moves run from the highest page down to destinationPageNum, each one number up, so
             // no move lands on a name not yet vacated. Example: nIndexNumTmp 5 and destination 2
@@ -898,7 +898,7 @@ namespace JALMETRA.SoftDSS
             String prevPreviewDir;
   
             prevPreviewDir = getPreviewImageDir(pJobParam);
-            files = Directory.GetFiles(prevPreviewDir);
+            files = getFilesInNameOrder(prevPreviewDir);
 
             String physicalIndono;
             String srcFileName;
@@ -1407,7 +1407,7 @@ namespace JALMETRA.SoftDSS
         private unsafe int removePreviewFile(_JobParam* pJobParam, int targetPageNum)
         {
             int nRet;
-            string[] previewfiles = Directory.GetFiles(getPreviewImageDir(pJobParam));
+            string[] previewfiles = getFilesInNameOrder(getPreviewImageDir(pJobParam));
 
             // The file for the page is found by its position in the listing. If the removal
             // reports failure, 0 is returned and no renumbering happens.
@@ -1452,8 +1452,8 @@ namespace JALMETRA.SoftDSS
                 return ret;
             }
 
-            sourceFiles = Directory.GetFiles(sourceJobPreviewImageDir);
-            destinationFiles = Directory.GetFiles(destinationJobPreviewImageDir);
+            sourceFiles = getFilesInNameOrder(sourceJobPreviewImageDir);
+            destinationFiles = getFilesInNameOrder(destinationJobPreviewImageDir);
 
             hangeulName_extension = Path.GetExtension(sourceFiles[(sourcePageNum - 1)]);
             physicalIndex = String.Format("{0:D4}", destinationPageNum);
@@ -1521,8 +1521,8 @@ namespace JALMETRA.SoftDSS
                 return 0;
             }
 
-            sourceFiles = Directory.GetFiles(sourceJobPreviewImageDir);
-            destinationFiles = Directory.GetFiles(destinationJobPreviewImageDir);
+            sourceFiles = getFilesInNameOrder(sourceJobPreviewImageDir);
+            destinationFiles = getFilesInNameOrder(destinationJobPreviewImageDir);
 
             hangeulName_extension = Path.GetExtension(sourceFiles[(sourcePageNum - 1)]);
             physicalIndex = String.Format("{0:D4}", (destinationPageNum));
@@ -1554,7 +1554,7 @@ namespace JALMETRA.SoftDSS
                 // When the source comes before the destination, shifting pages destination and up
                 // does not move the source. The source index therefore still points at the same
                 // file after the re-listing.
-                sourceFiles = Directory.GetFiles(sourceJobPreviewImageDir);
+                sourceFiles = getFilesInNameOrder(sourceJobPreviewImageDir);
                 hangeulName_extension = Path.GetExtension(sourceFiles[(sourcePageNum - 1)]);
                 physicalIndex = String.Format("{0:D4}", (destinationPageNum));
                 destination_Filename = "PreviewImage" + physicalIndex;
@@ -1739,7 +1739,7 @@ namespace JALMETRA.SoftDSS
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!disposing)
+            if (disposing)
             {
                 ReleaseUnmanagedResources();
             }
