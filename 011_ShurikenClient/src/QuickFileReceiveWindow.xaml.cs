@@ -1,4 +1,3 @@
-using OpenDisplay.Cpcp.FileIo;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -330,7 +329,7 @@ namespace ShurikenClient
 
                         this.ReceivingFilesList.RemoveAt(i);
                         // The ProgressBar in the row templates runs from 0 to 100.
-                        file.Progress = info.kBytesTransferred / info.info.filesize;
+                        file.Progress = info.kBytesTransferred * 1024.0 * 100 / info.info.filesize;
 
                         this.ReceivingFilesList.Insert(i, file);
                         break;

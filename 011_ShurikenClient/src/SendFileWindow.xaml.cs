@@ -5,8 +5,6 @@ using System.IO;
 using System.IO.Pipes;
 using System.Media;
 
-using RdsAPI;
-using PCHelperAPI;
 using Shuriken;
 
 using ShurikenClient.Win32;

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.Windows;
 using System.Windows.Forms;
 
-using WindowsControl.Control;
 
 using ShurikenClient;
 using ShurikenClient.Win32;

@@ -3,12 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using ShurikenClient.Log;
-using LibRdc;
-using ShurikenClient.Remote;
-using ShurikenClient.Property;
 using System.Windows.Interop;
-using ShurikenClientCpcp;
 using System.Media;
 
 namespace ShurikenClient.SubMenu
@@ -75,7 +70,7 @@ namespace ShurikenClient.SubMenu
             }
 
             // 現在のログイン状態に合わせてログイン/ログアウトボタンの表示を切り替える
-            var cpcpInstance = ShurikenClientCpcp.ShurikenClientCpcp.GetInstance();
+            var cpcpInstance = ShurikenClientCpcp.GetInstance();
             // With no instance, loginState keeps its default value and the button keeps the
             // content it was given in markup.
             if (cpcpInstance != null)
@@ -118,7 +113,7 @@ namespace ShurikenClient.SubMenu
             // covered by it.
             this.Close();
 
-            var cpcpInstance = ShurikenClientCpcp.ShurikenClientCpcp.GetInstance();
+            var cpcpInstance = ShurikenClientCpcp.GetInstance();
             if (cpcpInstance != null)
             {
                 // ログイン時
@@ -150,7 +145,7 @@ namespace ShurikenClient.SubMenu
                         mw.DisconnectScreenShare();
 
                         // ログアウト処理 
-                        ShurikenClientCpcp.ShurikenClientCpcp.GetInstance().Logout();
+                        ShurikenClientCpcp.GetInstance().Logout();
                         //　デスクトップ共有画面のUI上を描画する
 
                         Boolean isShareTab = (bool)((MainWindow)Owner).shareTab.IsChecked;

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
+using CpcpService;
+
+namespace ShurikenClient
+{
+    /// <summary>The host's shared screen as the CPCP service delivers it; in POINTER mode a click points at the host's screen.</summary>
+    public class ScreenSharePage : Page
+    {
+        public enum PAGE_MODE { NORMAL, POINTER }
+
+        public PAGE_MODE Mode { get; private set; } = PAGE_MODE.NORMAL;
+
+        private readonly Image m_image = new Image { Stretch = Stretch.Uniform };
+        private readonly DispatcherTimer m_timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
+        private string m_screenFile;
+        private DateTime m_shown;
+        private MyPointerClient m_pointer;
+
+        public ScreenSharePage()
+        {
+            Content = new Grid { Background = Brushes.Black, Children = { m_image } };
+            m_timer.Tick += (s, e) => Refresh();
+            m_image.MouseLeftButtonDown += Image_MouseLeftButtonDown;
+        }
+
+        public void Start(string host, object pointer)
+        {
+            m_screenFile = host == null ? null : CpcpClient.ScreenFile(host);
+            m_pointer = pointer as MyPointerClient;
+            m_shown = DateTime.MinValue;
+            m_timer.Start();
+            Refresh();
+        }
+
+        public void Stop()
+        {
+            m_timer.Stop();
+            m_image.Source = null;
+        }
+
+        public void ChangeMode(PAGE_MODE mode)
+        {
+            Mode = mode;
+            Cursor = mode == PAGE_MODE.POINTER ? Cursors.Cross : null;
+        }
+
+        private void Refresh()
+        {
+            if (m_screenFile == null || !File.Exists(m_screenFile) || File.GetLastWriteTimeUtc(m_screenFile) == m_shown)
+                return;
+            try
+            {
+                m_shown = File.GetLastWriteTimeUtc(m_screenFile);
+                m_image.Source = BitmapFrame.Create(new MemoryStream(File.ReadAllBytes(m_screenFile)), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+            }
+            catch (Exception)
+            {
+                // the host is writing it: the next tick shows it
+            }
+        }
+
+        private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (Mode != PAGE_MODE.POINTER || m_pointer == null || m_image.ActualWidth <= 0)
+                return;
+            Point p = e.GetPosition(m_image);
+            m_pointer.MoveToCursor((int)p.X, (int)p.Y, (int)m_image.ActualWidth, (int)m_image.ActualHeight);
+        }
+    }
+}
