@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Cpcp;
 using LibPensoft;
 
 namespace Shuriken
@@ -646,7 +645,7 @@ namespace Shuriken
             try
             {
                 // If the icon lookup throws, the thumbnail is null and the row shows no image.
-                BitmapSource fileIconImage = ShurikenMetaData.getFileIconImage(fileName, ShurikenMetaData.ICON_SIZE.PIXELS_48, false);
+                BitmapSource fileIconImage = MIMETypes.getFileIconImage(fileName, MIMETypes.ICON_SIZE.PIXELS_48, false);
                 return fileIconImage;
             }
             catch (Exception)

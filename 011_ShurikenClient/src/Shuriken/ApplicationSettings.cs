@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using ShurikenClient;
 using ShurikenClient.Win32;
 
+#if !SHURIKEN_HOST // the host (010) links this file; there Settings is HostSettings.Settings
 namespace Shuriken
 {
 	/// <summary>
@@ -22,6 +23,7 @@ namespace Shuriken
 		public string SaveFolderName { get; set; }
 	}
 }
+#endif
 
 namespace ShurikenClient
 {
