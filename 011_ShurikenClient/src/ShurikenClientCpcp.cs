@@ -208,7 +208,10 @@ namespace ShurikenClient
                 response.HostState = OperationHostState.disallow;
                 return response;
             }
-            string holder = release ? m_client.Operation(HostAddress, false) == "disallow" ? "disallow" : "" : m_client.Operation(HostAddress, true);
+            // a release leaves nobody holding it (unless the host allows none)
+            string holder = m_client.Operation(HostAddress, !release);
+            if (release && holder != "disallow")
+                holder = "";
             if (holder == "disallow")
                 response.HostState = OperationHostState.disallow;
             else if (holder == m_client.Handle)

@@ -831,8 +831,6 @@ namespace JALMETRA.SoftDSS
         private void subProcWorker(object sender, DoWorkEventArgs e)
         {
             int index = (int)e.Argument;
-            EnterCriticalSection(m_pcssubProc == null ? throw new InvalidOperationException() : m_pcssubProc);
-            LeaveCriticalSection(m_pcssubProc);
             lock (m_subProcReady)
                 m_subProcReady.Add((short)index);
             m_subProcReadyEvent.Set();
