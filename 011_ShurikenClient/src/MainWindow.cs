@@ -52,6 +52,7 @@ namespace ShurikenClient
         private readonly StackPanel toolbar = new StackPanel { Orientation = Orientation.Horizontal };
         private readonly Frame frame = new Frame { NavigationUIVisibility = NavigationUIVisibility.Hidden };
         private int m_eraserWidth = 16;
+        private readonly System.Windows.Ink.DrawingAttributes m_ink = new System.Windows.Ink.DrawingAttributes { Color = System.Windows.Media.Colors.Black, Width = 4, Height = 4 };
         private MyPointerClient m_pointer;
 
         public MainWindow()
@@ -147,7 +148,7 @@ namespace ShurikenClient
                 return;
             }
             if (button == penBtn)
-                CapturePage.UseInk((PenWindow ?? new PenMenuWindow(MenuSIZE == 0)).InkAttributes);
+                CapturePage.UseInk(m_ink);
             else if (button == pointerBtn)
                 CapturePage.UseEraser(m_eraserWidth);
             else
@@ -159,7 +160,7 @@ namespace ShurikenClient
         {
             if (PenWindow == null)
             {
-                PenWindow = new PenMenuWindow(MenuSIZE == 0) { Owner = this };
+                PenWindow = new PenMenuWindow(MenuSIZE == 0, m_ink) { Owner = this };
                 PenWindow.Closed += (s, e) => PenWindow = null;
                 PenWindow.Show();
             }

@@ -10,13 +10,15 @@ namespace ShurikenClient
     /// <summary>The pen menu: the ink's colour and width for the capture memo, and the eraser sizes.</summary>
     public class PenMenuWindow : Window
     {
-        public DrawingAttributes InkAttributes { get; } = new DrawingAttributes { Color = Colors.Black, Width = 4, Height = 4 };
+        /// <summary>The capture memo's ink, which this menu changes (kept by the main window).</summary>
+        public DrawingAttributes InkAttributes { get; }
 
         private readonly bool m_isLarge;
 
-        public PenMenuWindow(bool isLarge)
+        public PenMenuWindow(bool isLarge, DrawingAttributes inkAttributes)
         {
             m_isLarge = isLarge;
+            InkAttributes = inkAttributes;
             Style = (Style)FindResource(isLarge ? "WindowBackgroundLarge" : "WindowBackgroundSmall");
             var menu = new StackPanel { Style = (Style)FindResource(isLarge ? "BaseStackPanelLarge" : "BaseStackPanelSmall") };
             foreach (var (name, color) in new[] { ("Black", Colors.Black), ("Red", Colors.Red), ("Blue", Colors.Blue) })
