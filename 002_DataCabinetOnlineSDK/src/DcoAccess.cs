@@ -313,7 +313,7 @@ namespace DataCabinetOnlineSDK {
         private DcoResponse.ResCode retCode;
         private DcoUser user;
         private ProxyEx proxy;
-        private DcoTenant tenant;
+        private DcoTenant tenant = new DcoTenant();
         private XmlDocument mainteDoc;
         /// <summary>
         /// object for lock
@@ -1688,9 +1688,6 @@ namespace DataCabinetOnlineSDK {
                     retCode = restRequest(Method.GET, baseUrl + CAPACITY, nvc, capacityDoc);
                     if (retCode == DcoResponse.ResCode.SUCCESS)
                     {
-                        // The tenant field is never assigned in this class, so Capacity relies on
-                        // the caller having set Tenant first. Otherwise this line throws, and the
-                        // exception surfaces as E_SYSTEM.
                         tenant.Capacity = getNodeInnerData2UInt64(capacityDoc, ROOT, CAPACITY);
                         tenant.Used = getNodeInnerData2UInt64(capacityDoc, ROOT, USED);
                     }

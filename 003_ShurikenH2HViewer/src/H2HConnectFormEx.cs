@@ -212,6 +212,8 @@ namespace ShurikenH2HViewer
 
         private void RequestAccess()
         {
+            if (m_requestDialog != null && !m_requestDialog.IsDisposed)
+                return;
             H2HRET ret = m_viewer.RequestAclGive();
             if (ret != H2HRET.SUCCESS)
             {

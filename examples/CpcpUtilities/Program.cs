@@ -11,7 +11,17 @@ class Program
         var selection = (CommChannelSelectionType)Enum.Parse(typeof(CommChannelSelectionType), args.Length > 0 ? args[0] : "Automatic", true);
         string ip = args.Length > 1 ? args[1] : null;
         Console.WriteLine("Selection " + selection + (CommChannelUtilities.IsChannelSelectionTypeValid(selection) ? "" : " (not a valid selection)"));
-        foreach (var adapter in CommChannelUtilities.GetChannelList(selection, ip))
+        System.Collections.Generic.List<System.Net.NetworkInformation.NetworkInterface> adapters;
+        try
+        {
+            adapters = CommChannelUtilities.GetChannelList(selection, ip);
+        }
+        catch (ArgumentException e)
+        {
+            Console.Error.WriteLine(e.Message);
+            return 1;
+        }
+        foreach (var adapter in adapters)
         {
             Console.WriteLine("{0} [{1}] IPv4 {2} prefix {3} netmask {4}",
                 adapter.Name,

@@ -102,7 +102,7 @@ namespace CabinetServer
                 return;
             }
             Cookie cookie = request.Cookies[COOKIE];
-            string current = arg("sessionID") ?? cookie?.Value;
+            string current = cookie?.Value ?? arg("sessionID");
             bool known;
             lock (sessions) known = current != null && sessions.Contains(current);
             if (!known)
@@ -317,10 +317,10 @@ namespace CabinetServer
             return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>A JPEG of 64 (S), 128 (M) or 256 (L) pixels square: the image scaled, or blank for other files.</summary>
+        /// <summary>A JPEG of 40 (S), 120 (M) or 260 (L) pixels square: the image scaled, or blank for other files.</summary>
         static byte[] Thumbnail(string local, string size)
         {
-            int side = size == "L" ? 256 : size == "M" ? 128 : 64;
+            int side = size == "L" ? 260 : size == "M" ? 120 : 40;
             using (var thumb = new Bitmap(side, side))
             using (var g = Graphics.FromImage(thumb))
             using (var output = new MemoryStream())

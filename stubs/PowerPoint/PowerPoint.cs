@@ -23,6 +23,13 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public class Application
     {
+        /// <summary>Fails as the COM server's start does when the application isn't installed: soffice not on the PATH.</summary>
+        public Application()
+        {
+            if (!(Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator).Any(dir => dir.Length > 0 && File.Exists(Path.Combine(dir, "soffice"))))
+                throw new InvalidOperationException("soffice is not installed.");
+        }
+
         public Presentations Presentations { get; } = new Presentations();
 
         public void Quit()
@@ -81,11 +88,12 @@ namespace Microsoft.Office.Interop.PowerPoint
             };
             using (Process soffice = Process.Start(start))
             {
-                soffice.StandardOutput.ReadToEnd();
+                string output = soffice.StandardOutput.ReadToEnd();
                 string error = soffice.StandardError.ReadToEnd();
                 soffice.WaitForExit();
-                if (soffice.ExitCode != 0)
-                    throw new InvalidOperationException("Printing failed: " + error);
+                // soffice exits 0 even when it can't load the file; it says so with "Error:"
+                if (soffice.ExitCode != 0 || (output + error).Contains("Error:"))
+                    throw new InvalidOperationException("Printing failed: " + output + error);
             }
         }
 

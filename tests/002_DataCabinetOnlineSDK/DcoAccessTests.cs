@@ -108,7 +108,7 @@ namespace Tests.CabinetPart
             string back = source + ".back";
             Assert.Equal(Code.SUCCESS, access.FileDownload("/docs/other.png", back));
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(back));
-            foreach (var (size, side) in new[] { (DcoAccess.Thumbnail.S, 64), (DcoAccess.Thumbnail.M, 128), (DcoAccess.Thumbnail.L, 256) })
+            foreach (var (size, side) in new[] { (DcoAccess.Thumbnail.S, 40), (DcoAccess.Thumbnail.M, 120), (DcoAccess.Thumbnail.L, 260) })
             {
                 Assert.Equal(Code.SUCCESS, access.ThumbnailDownload("/docs/other.png", back, size));
                 using (var thumb = new Bitmap(new MemoryStream(File.ReadAllBytes(back)))) Assert.Equal(side, thumb.Width);
@@ -116,10 +116,19 @@ namespace Tests.CabinetPart
         }
 
         [Fact]
+        public void NewSession_AfterDownload_IsTheCookiesOne()
+        {
+            access.Login();
+            Assert.Equal(Code.SUCCESS, access.FileDownload("/docs/b.txt", Path.Combine(folder, "b.back")));
+            Assert.Equal(Code.SUCCESS, access.Logout());
+            Assert.Equal(Code.SUCCESS, access.Login());
+            Assert.Equal(Code.SUCCESS, access.MakeFolder("/", "second"));
+        }
+
+        [Fact]
         public void Capacity_FillsTheTenant()
         {
             access.Login();
-            access.Tenant = new DcoTenant();
             Assert.Equal(Code.SUCCESS, access.Capacity());
             Assert.Equal(1UL << 30, access.Tenant.Capacity);
             Assert.Equal(3UL, access.Tenant.Used);

@@ -109,12 +109,17 @@ namespace Tests.SoftDSSPart
         }
 
         [Fact]
-        public void CopyPage_BetweenJobs()
+        public void CopyPage_BetweenJobs_KeepsTheEventsPageTotal()
         {
+            var events = new ConcurrentQueue<SoftDSSEventArgs>();
+            dss.ProgressEventHandler += (s, e) => events.Enqueue(e);
             int a = Job("a.pdf"), b = Job("b.pdf", false);
             Assert.Equal(OK, dss.CopyPage(a, 1, b, 0));
+            Assert.Equal(OK, dss.CopyPage(a, 0, b, 0));
             Assert.Equal(new[] { Red, Blue }, Finish(a, "a.pdf"));
-            Assert.Equal(new[] { Blue, Green }, Finish(b, "b.pdf"));
+            Assert.Equal(new[] { Red, Blue, Green }, Finish(b, "b.pdf"));
+            Assert.All(events.Where(e => e.jobHandler == b), e => Assert.True(e.CurrentPageNumber <= e.TotalPageNumber && e.Progress <= 100, e.CurrentPageNumber + "/" + e.TotalPageNumber + " " + e.Progress));
+            Assert.Contains(events, e => e.jobHandler == b && e.TotalPageNumber == 3);
         }
 
         [Fact]

@@ -350,6 +350,9 @@ namespace JALMETRA.SoftDSS
                 if (destination == null)
                     return error;
                 int ret = edit(source, destination);
+                // the events' page total follows the edits
+                source->nTotalPage = source->nIndexNumTmp;
+                destination->nTotalPage = destination->nIndexNumTmp;
                 if (ret != 0 && ret != (int)SoftDSSErrorCodes.SoftDSS_E_INVALID_PARAMS)
                     ret = (int)SoftDSSErrorCodes.SoftDSS_E_FILEIO;
                 return ret;
