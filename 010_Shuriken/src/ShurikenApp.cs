@@ -8,7 +8,8 @@ using System.Windows.Interop;
 namespace Shuriken
 {
     /// <summary>
-    /// The host program. Started by another program with a file to send to the client users:
+    /// The host program. Without arguments it stays resident with its main window; started by
+    /// another program with a file to send to the client users:
     /// Shuriken.exe [file] [/pensoft] [/sem semaphoreName]; /extension opens the extension licence
     /// key entry and /licenseinfo the licence texts. The exit code is the SendFileResult.
     /// </summary>
@@ -91,13 +92,6 @@ namespace Shuriken
             s_log = new ShurikenClient.Log(Dispatcher, settings._LogLevel);
             if (!string.IsNullOrEmpty(settings._LogFile))
                 s_log.StartLiveLog(settings._LogFile);
-            if (LKCUtil.GetLicensesExpireDays() == LKCUtil.EXPIRED)
-            {
-                new LicenseExpiredMessageBox().ShowDialog();
-                SendFileResult = SendFileResultType.Error;
-                Shutdown((int)SendFileResult);
-                return;
-            }
             if (Array.IndexOf(m_args, "/extension") >= 0)
             {
                 new ExtensionLicenseWindow().ShowDialog();
@@ -108,6 +102,29 @@ namespace Shuriken
             {
                 new LicenseInfoWindow().ShowDialog();
                 Shutdown();
+                return;
+            }
+            string file = null, semaphore = null;
+            for (int i = 0; i < m_args.Length; i++)
+            {
+                if (m_args[i] == "/sem" && i + 1 < m_args.Length)
+                    semaphore = m_args[++i];
+                else if (!m_args[i].StartsWith("/"))
+                    file = m_args[i];
+            }
+            bool pensoft = Array.IndexOf(m_args, "/pensoft") >= 0;
+
+            LKCUtil.Initiate();
+            int expireDays = LKCUtil.GetLicensesExpireDays();
+            if (!LKCUtil.IsUsable(expireDays))
+            {
+                if (expireDays == LKCUtil.EXPIRED)
+                    new LicenseExpiredMessageBox().ShowDialog();
+                else
+                    MessageBox.Show(Shuriken.Properties.Resources.LicenseDlgErrMessage, Shuriken.Properties.Resources.LicenseDlgErrTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                SendFileResult = SendFileResultType.Error;
+                ReleaseSemaphore(semaphore);
+                Shutdown((int)SendFileResult);
                 return;
             }
 
@@ -138,15 +155,30 @@ namespace Shuriken
                 forceLogOff.Show();
             };
 
-            string file = null, semaphore = null;
-            for (int i = 0; i < m_args.Length; i++)
+            if (file == null && !pensoft && semaphore == null)
             {
-                if (m_args[i] == "/sem" && i + 1 < m_args.Length)
-                    semaphore = m_args[++i];
-                else if (!m_args[i].StartsWith("/"))
-                    file = m_args[i];
+                // resident host: the service runs while the main window is open
+                ShutdownMode = ShutdownMode.OnMainWindowClose;
+                MainWindow = new MainWindow();
+                MainWindow.Show();
+                return;
             }
-            new TransmitWindow().Show(file, Array.IndexOf(m_args, "/pensoft") >= 0, semaphore);
+            new TransmitWindow().Show(file, pensoft, semaphore);
+        }
+
+        /// <summary>Lets the caller waiting on the semaphore (the pen software) go on.</summary>
+        private static void ReleaseSemaphore(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return;
+            try
+            {
+                using (var semaphore = System.Threading.Semaphore.OpenExisting(name))
+                    semaphore.Release();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         protected override void OnExit(ExitEventArgs e)

@@ -132,6 +132,14 @@ namespace ShurikenClient
 		}
 
 		/// <summary>
+		/// 期限の日数(GetLicensesExpireDays)で使えるか: 期限なし、または試用の残り 1..1000 日
+		/// </summary>
+		public static bool IsUsable(int expireDays)
+		{
+			return expireDays == INFINITY || (expireDays >= 1 && expireDays <= 1000);
+		}
+
+		/// <summary>
 		/// 利用ライセンスのタイプを獲得する
 		/// </summary>
 		/// <returns>利用ライセンスのタイプ</returns>

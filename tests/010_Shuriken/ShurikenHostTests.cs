@@ -16,6 +16,19 @@ namespace Tests.ShurikenHostPart
     public class ShurikenHostTests : IsolatedTest
     {
         [Fact]
+        public void LicenceGate_PassesOnlyAKeyOrTrialDays()
+        {
+            host::ShurikenClient.LKCUtil.Initiate();
+            int days = host::ShurikenClient.LKCUtil.GetLicensesExpireDays();
+            Assert.Equal(host::ShurikenClient.LKCUtil.ERROR, days);
+            Assert.False(host::ShurikenClient.LKCUtil.IsUsable(days));
+            Assert.False(host::ShurikenClient.LKCUtil.IsUsable(host::ShurikenClient.LKCUtil.EXPIRED));
+            Assert.False(host::ShurikenClient.LKCUtil.IsUsable(1001));
+            Assert.True(host::ShurikenClient.LKCUtil.IsUsable(host::ShurikenClient.LKCUtil.INFINITY));
+            Assert.True(host::ShurikenClient.LKCUtil.IsUsable(1));
+        }
+
+        [Fact]
         public void DocumentManager_AddFindUpdateRemove_KeptAcrossARestart()
         {
             var manager = new ShurikenDocumentManager();

@@ -24,11 +24,23 @@ namespace Shuriken.Properties {
         public static string AppricationName {
             get { return ResourceManager.GetString("AppricationName", resourceCulture); }
         }
+        public static string ForceLogOffWindowContinue {
+            get { return ResourceManager.GetString("ForceLogOffWindowContinue", resourceCulture); }
+        }
+        public static string ForceLogOffWindowLogoff {
+            get { return ResourceManager.GetString("ForceLogOffWindowLogoff", resourceCulture); }
+        }
+        public static string ForceLogOffWindowTitle {
+            get { return ResourceManager.GetString("ForceLogOffWindowTitle", resourceCulture); }
+        }
         public static string LicenseDlgErrMessage {
             get { return ResourceManager.GetString("LicenseDlgErrMessage", resourceCulture); }
         }
         public static string LicenseDlgErrTitle {
             get { return ResourceManager.GetString("LicenseDlgErrTitle", resourceCulture); }
+        }
+        public static string MainWindowSend {
+            get { return ResourceManager.GetString("MainWindowSend", resourceCulture); }
         }
         public static string SendNetWorkFileError {
             get { return ResourceManager.GetString("SendNetWorkFileError", resourceCulture); }
