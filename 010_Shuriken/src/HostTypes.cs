@@ -67,6 +67,8 @@ namespace Shuriken
         public string Identifier { get; set; }
         public string FileName { get; set; }
         public string TemporaryFilePath { get; set; }
+        /// <summary>Counts the document's versions (sent as x-shuriken-document=id,revision).</summary>
+        public int Revision { get; set; }
     }
 
     public delegate void ShurikenCpcpFileIoEventHandler(User user, string path, FileStatusInfo info);

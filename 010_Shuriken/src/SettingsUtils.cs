@@ -53,6 +53,7 @@ namespace Shuriken
                     TransmitLastOpenDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal),
                     HostIpAddrList = new System.Collections.Generic.List<HostIpAddr>(),
                     _LogLevel = 2,
+                    ScreenShareRatio = 100,
                 };
             }
         }

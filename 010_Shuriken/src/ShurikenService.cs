@@ -12,7 +12,8 @@ namespace Shuriken
 {
     /// <summary>
     /// The host service: the client users from the CPCP service's logins (waiting for admission,
-    /// logged on, older versions), their admission or refusal, and files sent to them.
+    /// logged on, older versions), their admission or refusal, files sent to them, the shared
+    /// documents they ask for, and the shared screen while any is logged on.
     /// </summary>
     public class ShurikenService : IDisposable
     {
@@ -23,6 +24,8 @@ namespace Shuriken
         private readonly ObservableCollection<User> m_lowVersionUsers = new ObservableCollection<User>();
         private readonly Timer m_timer;
         private readonly SynchronizationContext m_context;
+        private readonly ShurikenDocumentManager m_documents = new ShurikenDocumentManager();
+        private readonly List<ShurikenDocumentSender> m_documentSenders = new List<ShurikenDocumentSender>();
 
         /// <summary>Raised (on the creating thread's context) when a client asks to connect.</summary>
         public event Action AdmitRequested;
@@ -31,13 +34,15 @@ namespace Shuriken
         /// <summary>Where the connection request window stands on the screen; null while it isn't shown.</summary>
         public Func<Rect?> RequiredPermissionWindowRect;
 
-        public string Address { get { return m_host.Address; } }
 
         public ShurikenService(string address, Version version, bool poll = true)
         {
             m_host = new CpcpHost(address);
             m_version = version;
             m_context = SynchronizationContext.Current;
+            m_documents.GetShurikenDocuments().CollectionChanged += (s, e) => PublishDocuments();
+            PublishDocuments();
+            m_logonUsers.CollectionChanged += (s, e) => ShareScreen(m_logonUsers.Count > 0);
             if (poll)
                 m_timer = new Timer(_ => Post(Poll), null, 0, 500);
         }
@@ -45,6 +50,7 @@ namespace Shuriken
         public void Dispose()
         {
             m_timer?.Dispose();
+            m_host.StopScreenShare();
         }
 
         private void Post(Action action)
@@ -81,10 +87,14 @@ namespace Shuriken
             return RequiredPermissionWindowRect?.Invoke() ?? Rect.Empty;
         }
 
-        /// <summary>Reads the CPCP logins: new requests wait for admission; clients that logged off leave the lists.</summary>
+        /// <summary>
+        /// Reads the CPCP logins: new requests wait for admission; clients admitted elsewhere (another
+        /// host process) are listed; clients that logged off leave the lists. Then the logged-on
+        /// users' document requests.
+        /// </summary>
         public void Poll()
         {
-            bool requested = false;
+            bool requested = false, older = false;
             foreach (LoginRecord login in m_host.Logins())
             {
                 User known = Find(m_logonUsers, login.ClientHandle) ?? Find(m_waitingUsers, login.ClientHandle);
@@ -93,6 +103,11 @@ namespace Shuriken
                     Remove(m_logonUsers, login.ClientHandle);
                     m_waitingUsers.Add(new User { ClientHandle = login.ClientHandle, NickName = login.UserName, Version = login.Version });
                     requested = true;
+                }
+                else if (login.State == LoginState.Admitted && Find(m_logonUsers, login.ClientHandle) == null)
+                {
+                    Remove(m_waitingUsers, login.ClientHandle);
+                    older |= AddLogonUser(new User { ClientHandle = login.ClientHandle, NickName = login.UserName, Version = login.Version });
                 }
                 else if (login.State != LoginState.Waiting && login.State != LoginState.Admitted && known != null)
                 {
@@ -103,6 +118,11 @@ namespace Shuriken
             }
             if (requested)
                 AdmitRequested?.Invoke();
+            if (older)
+                LowVersionClientsFound?.Invoke();
+            foreach (User user in m_logonUsers.ToArray())
+                ReadMessages(user);
+            SendReservedDocuments();
         }
 
         /// <summary>Admits a waiting user; one of an older version is also listed for logging off.</summary>
@@ -111,13 +131,19 @@ namespace Shuriken
             if (Remove(m_waitingUsers, user.ClientHandle) == null)
                 return;
             m_host.SetState(user.ClientHandle, LoginState.Admitted);
+            if (AddLogonUser(user))
+                LowVersionClientsFound?.Invoke();
+        }
+
+        /// <summary>Lists a logged-on user; true when it runs an older version (then listed for logging off too).</summary>
+        private bool AddLogonUser(User user)
+        {
             user.LogonUser = true;
             m_logonUsers.Add(user);
-            if (IsOlder(user.Version))
-            {
-                m_lowVersionUsers.Add(user);
-                LowVersionClientsFound?.Invoke();
-            }
+            if (!IsOlder(user.Version))
+                return false;
+            m_lowVersionUsers.Add(user);
+            return true;
         }
 
         /// <summary>Refuses every user waiting for admission.</summary>
@@ -169,6 +195,7 @@ namespace Shuriken
         /// </summary>
         public void SendFiles(List<User> users, List<string> files, bool autoDelete, Action<int> progress, Action<bool> done)
         {
+            files = files.Distinct().ToList();
             var sizes = files.ToDictionary(f => f, f => Math.Max(1L, new FileInfo(f).Length));
             long total = sizes.Values.Sum() * users.Count;
             var sent = new Dictionary<string, long>();
@@ -209,6 +236,89 @@ namespace Shuriken
                     });
                 }
             }
+        }
+        private void PublishDocuments()
+        {
+            m_host.PublishDocuments(m_documents.GetShurikenDocuments()
+                .Select(d => new DocumentEntry { Identifier = d.Identifier, FileName = d.FileName, Revision = d.Revision }).ToArray());
+        }
+
+        /// <summary>A user's document requests: REQ_DOCUMENT id reserves the document's sending, CANCEL_DOCUMENT id drops or cancels it.</summary>
+        private void ReadMessages(User user)
+        {
+            foreach (string line in m_host.Messages(user.ClientHandle))
+            {
+                string[] message = line.Split(new[] { ' ' }, 2);
+                if (message.Length < 2)
+                    continue;
+                lock (m_documentSenders)
+                {
+                    ShurikenDocumentSender reserved = m_documentSenders.FirstOrDefault(d => d.User == user && d.Document.Identifier == message[1]);
+                    ShurikenDocument document = m_documents.GetShurikenDocument(message[1]);
+                    if (message[0] == "REQ_DOCUMENT" && reserved == null && document != null)
+                    {
+                        var metadata = new ShurikenMetaData(ShurikenMetaData.GetMimeType(document.FileName), XShurikenType.NONE, XShurikenAction.NONE, document.Identifier, document.Revision);
+                        m_documentSenders.Add(ShurikenDocumentSender.ReserveSendingDocument(user, document, metadata, null));
+                    }
+                    else if (message[0] == "CANCEL_DOCUMENT" && reserved != null)
+                    {
+                        m_documentSenders.Remove(reserved);
+                        if (reserved.FileDescription != null)
+                            m_host.CancelSend(user.ClientHandle, reserved.FileDescription.filename);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Starts sending the reserved documents; each reservation goes when its transfer ends.</summary>
+        private void SendReservedDocuments()
+        {
+            lock (m_documentSenders)
+            {
+                foreach (ShurikenDocumentSender sender in m_documentSenders.Where(d => d.FileDescription == null))
+                {
+                    sender.FileDescription = new FileDescription { filename = Path.GetFileName(sender.Document.FileName) };
+                    sender.FileDescription.identifier = m_host.SendFile(sender.User.ClientHandle, sender.Document.TemporaryFilePath, sender.MetaData.ToString(), sender.FileDescription.filename, new TransferCallbacks
+                    {
+                        Progress = (h, info) => Report(sender.SendFileProgress, info),
+                        Complete = (h, info) => { Drop(sender); Report(sender.SendFileComplete, info); },
+                        Error = (h, info) => { Drop(sender); Report(sender.SendFileError, info); },
+                    });
+                }
+            }
+        }
+
+        private void Drop(ShurikenDocumentSender sender)
+        {
+            lock (m_documentSenders)
+                m_documentSenders.Remove(sender);
+        }
+
+        /// <summary>
+        /// Hands a transfer's status to its document sender, which logs through ShurikenApp (WPF).
+        /// Mono has no WPF: there the sender can't run, and only the transfer goes on.
+        /// </summary>
+        private static void Report(Action<FileStatusInfo> report, FileStatusInfo info)
+        {
+            try
+            {
+                report(info);
+            }
+            catch (Exception e) when ((e is FileNotFoundException || e is TypeLoadException) && Type.GetType("Mono.Runtime") != null)
+            {
+            }
+        }
+
+        /// <summary>Shares the display of the settings (ScreenShareDisplayNo, at ScreenShareRatio) while any user is logged on.</summary>
+        private void ShareScreen(bool share)
+        {
+            if (!share)
+            {
+                m_host.StopScreenShare();
+                return;
+            }
+            Settings settings = SettingsUtils.GetRegValues();
+            m_host.StartScreenShare(System.Windows.Forms.Screen.AllScreens[settings.ScreenShareDisplayNo].Bounds, settings.ScreenShareRatio);
         }
     }
 }

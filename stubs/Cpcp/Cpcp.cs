@@ -6,7 +6,7 @@
 //   hosts/<host>/messages/<client>.txt lines a client sends the host (document requests, …)
 //   hosts/<host>/operation.txt         who holds the remote operation ("disallow" when the host allows none)
 //   hosts/<host>/documents.xml         the documents the host shares
-//   hosts/<host>/screen.png            the host's shared screen, as last sent
+//   hosts/<host>/screen.png            the host's shared screen, captured about once a second while shared
 //   hosts/<host>/inbox/<client>/       files clients send to the host
 //   hosts/<host>/outbox/<client>/      files the host sends to a client
 //   quick/<client>/<sender>/           files sent to a client waiting for quick sends
@@ -14,6 +14,8 @@
 // part to <name>; a receiver that cancels writes <name>.cancel.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -426,10 +428,66 @@ namespace CpcpService
             Cpcp.WriteXml(path, record);
         }
 
+        /// <summary>Takes the lines the client sent since the last call.</summary>
         public string[] Messages(string clientHandle)
         {
-            string path = Cpcp.HostFolder(Address, "messages", clientHandle + ".txt");
-            return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+            string path = Cpcp.HostFolder(Address, "messages", clientHandle + ".txt"), taken = path + "." + Guid.NewGuid().ToString("N");
+            try
+            {
+                File.Move(path, taken);
+            }
+            catch (IOException)
+            {
+                return new string[0];
+            }
+            string[] lines = File.ReadAllLines(taken);
+            File.Delete(taken);
+            return lines;
+        }
+
+        /// <summary>Cancels a file being sent to a client.</summary>
+        public void CancelSend(string clientHandle, string fileName)
+        {
+            string target = Cpcp.HostFolder(Address, "outbox", clientHandle, fileName);
+            if (File.Exists(target + ".meta"))
+                File.WriteAllText(target + ".cancel", "");
+        }
+
+        private Timer m_screenTimer;
+
+        /// <summary>Shares an area of the screen: about once a second it is captured into the screen file, scaled to ratio percent.</summary>
+        public void StartScreenShare(Rectangle bounds, int ratio)
+        {
+            StopScreenShare();
+            m_screenTimer = new Timer(_ => CaptureScreen(bounds, ratio), null, 0, 1000);
+        }
+
+        public void StopScreenShare()
+        {
+            m_screenTimer?.Dispose();
+            m_screenTimer = null;
+        }
+
+        private void CaptureScreen(Rectangle bounds, int ratio)
+        {
+            string path = CpcpClient.ScreenFile(Address), temp = path + ".new";
+            try
+            {
+                using (var screen = new Bitmap(bounds.Width, bounds.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(screen))
+                        g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
+                    using (var scaled = new Bitmap(screen, Math.Max(1, bounds.Width * ratio / 100), Math.Max(1, bounds.Height * ratio / 100)))
+                        scaled.Save(temp, ImageFormat.Png);
+                }
+                if (File.Exists(path))
+                    File.Delete(path);
+                File.Move(temp, path);
+            }
+            catch (Exception)
+            {
+                // no display to capture, or the client is reading the file: the next capture is sent
+            }
         }
 
         /// <summary>Allows the remote operation (true) or forbids it to every client (false).</summary>

@@ -1,5 +1,6 @@
 extern alias host;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -123,7 +124,7 @@ namespace Tests.ShurikenHostPart
         }
 
         [Fact]
-        public void Service_SendFiles_ReachTheUsersWithTheSecretHeader()
+        public void Service_SendFiles_EachFileOnce_WithTheSecretHeader()
         {
             // without a synchronization context the service reports on the sending thread, in order
             SynchronizationContext context = SynchronizationContext.Current;
@@ -143,13 +144,107 @@ namespace Tests.ShurikenHostPart
                 File.WriteAllBytes(file, new byte[40 * 1024]);
                 var percents = new List<int>();
                 bool? result = null;
-                service.SendFiles(service.GetLogonUsersForUI().ToList(), new List<string> { file }, true, p => { lock (percents) percents.Add(p); }, ok => result = ok);
+                service.SendFiles(service.GetLogonUsersForUI().ToList(), new List<string> { file, file }, true, p => { lock (percents) percents.Add(p); }, ok => result = ok);
                 WaitFor(() => result != null);
                 Assert.True(result);
                 Assert.Equal(100, percents.Last());
                 string received = Cpcp.HostFolder("host-t", "outbox", "c1", "notes.txt");
                 Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(received));
                 Assert.Contains("x-shuriken-type=secret-file", File.ReadAllText(received + ".meta"));
+            }
+        }
+        private static Thread Login(CpcpClient client, string host, string version)
+        {
+            var login = new Thread(() => client.Login(host, client.Handle, "", version, 20000));
+            login.Start();
+            return login;
+        }
+
+        [Fact]
+        public void Service_ListsAClientAdmittedByAnotherService()
+        {
+            using (var first = new ShurikenService("host-a", new Version(2, 0), poll: false))
+            using (var second = new ShurikenService("host-a", new Version(2, 0), poll: false))
+            {
+                int older = 0;
+                second.LowVersionClientsFound += () => older++;
+                Thread login = Login(new CpcpClient("alice", new CpcpAPI.ApplicationMetadata()), "host-a", "1.0");
+                WaitFor(() => { first.Poll(); return first.GetUserForAdmitLogon().Count == 1; });
+                first.LogonUser(first.GetUserForAdmitLogon()[0]);
+                login.Join();
+                second.Poll();
+                second.Poll();
+                Assert.Equal("alice", second.GetLogonUsersForUI().Single().ClientHandle);
+                Assert.Equal("alice", second.GetLogonUserForLowVersionClient().Single().ClientHandle);
+                Assert.Equal(1, older);
+            }
+        }
+
+        [Fact]
+        public void Service_SendsARequestedDocument_DropsACancelledRequest()
+        {
+            string plan = Path.Combine(Folder, "plan.pdf"), memo = Path.Combine(Folder, "memo.png");
+            File.WriteAllBytes(plan, Enumerable.Range(0, 50000).Select(i => (byte)i).ToArray());
+            File.WriteAllBytes(memo, new byte[10]);
+            new ShurikenDocumentManager().AddShurikenDocument(new[]
+            {
+                new ShurikenDocument { Identifier = "d1", FileName = "plan.pdf", TemporaryFilePath = plan, Revision = 2 },
+                new ShurikenDocument { Identifier = "d2", FileName = "memo.png", TemporaryFilePath = memo },
+            });
+            using (var service = new ShurikenService("host-d", new Version(1, 0), poll: false))
+            {
+                var cpcp = global::ShurikenClient.ShurikenClientCpcp.GetInstance();
+                var hostSettings = global::ShurikenClient.SettingsUtils.GetHostRegValues();
+                hostSettings.SaveFolderName = Path.Combine(Folder, "saved");
+                global::ShurikenClient.SettingsUtils.SetHostRegValues(hostSettings);
+                var login = new Thread(() => cpcp.Login("host-d", "alice", 1));
+                login.Start();
+                WaitFor(() => { service.Poll(); return service.GetUserForAdmitLogon().Count == 1; });
+                service.LogonUser(service.GetUserForAdmitLogon()[0]);
+                login.Join();
+                Assert.Equal(new[] { "memo.png", "plan.pdf" }, CpcpClient.Documents("host-d").Select(d => d.FileName).OrderBy(n => n));
+
+                var received = new ConcurrentQueue<(string, string, int)>();
+                global::ShurikenClient.ShurikenClientCpcp.DocumentReceivedHandler handler = (id, path, revision) => received.Enqueue((id, path, revision));
+                cpcp.DocumentReceived += handler;
+                cpcp.SendReqDocument("d2");
+                cpcp.SendCancelDocument("d2");
+                cpcp.SendReqDocument("d1");
+                WaitFor(() => { service.Poll(); return received.Count > 0; });
+                cpcp.DocumentReceived -= handler;
+                cpcp.Logout();
+                var (identifier, file, rev) = received.Single();
+                Assert.Equal(("d1", 2), (identifier, rev));
+                Assert.Equal(File.ReadAllBytes(plan), File.ReadAllBytes(file));
+                Assert.False(File.Exists(Path.Combine(Folder, "saved", "memo.png")));
+                Assert.Empty(Directory.GetFiles(Cpcp.HostFolder("host-d", "outbox", cpcp.ApplicationHandle), "memo.png*"));
+            }
+        }
+
+        [Fact]
+        public void Service_SharesTheScreenWhileAClientIsLoggedOn()
+        {
+            using (var service = new ShurikenService("host-v", new Version(1, 0), poll: false))
+            {
+                string screen = CpcpClient.ScreenFile("host-v");
+                var client = new CpcpClient("viewer", new CpcpAPI.ApplicationMetadata());
+                Thread login = Login(client, "host-v", "1.0");
+                WaitFor(() => { service.Poll(); return service.GetUserForAdmitLogon().Count == 1; });
+                Assert.False(File.Exists(screen));
+                service.LogonUser(service.GetUserForAdmitLogon()[0]);
+                login.Join();
+                WaitFor(() => File.Exists(screen));
+                DateTime first = File.GetLastWriteTimeUtc(screen);
+                using (var image = new System.Drawing.Bitmap(new MemoryStream(File.ReadAllBytes(screen))))
+                    Assert.Equal(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size, image.Size);
+                WaitFor(() => File.GetLastWriteTimeUtc(screen) != first);
+
+                client.Logout("host-v");
+                WaitFor(() => { service.Poll(); return service.GetLogonUsersForUI().Count == 0; });
+                Thread.Sleep(200);
+                DateTime last = File.GetLastWriteTimeUtc(screen);
+                Thread.Sleep(1500);
+                Assert.Equal(last, File.GetLastWriteTimeUtc(screen));
             }
         }
     }
