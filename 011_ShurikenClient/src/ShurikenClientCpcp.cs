@@ -39,8 +39,8 @@ namespace ShurikenClient
     public class ShurikenClientCpcp
     {
         /// <summary>
-        /// NOT_LOGIN: the session to the host was refused or lost without a logout;
-        /// LOGIN: logged in; LOGOUT: not logged in (at start and after a logout).
+        /// NOT_LOGIN: the host ended the session without a logout;
+        /// LOGIN: logged in; LOGOUT: not logged in (at start, after a logout or a refused login).
         /// </summary>
         public enum CpcpLoginState { NOT_LOGIN, LOGIN, LOGOUT }
 
@@ -70,6 +70,7 @@ namespace ShurikenClient
         private FolderReceiver m_quickReceiver;
         private FolderReceiver m_hostReceiver;
         private readonly HashSet<string> m_quickSenders = new HashSet<string>();
+        private System.Threading.Timer m_loginWatch;
 
         public event LoginStatusChangedHandler LoginStatusChanged;
         /// <summary>A document or file the host sent arrived.</summary>
@@ -77,6 +78,8 @@ namespace ShurikenClient
 
         public CpcpLoginState LoginState { get; private set; } = CpcpLoginState.LOGOUT;
         public string HostAddress { get; private set; }
+        /// <summary>The current login's id; the secret files the host sends are kept under it.</summary>
+        public string MeetingId { get; private set; }
         public string ApplicationHandle { get { return m_client.Handle; } }
 
         public ShurikenCpcpFileIoDelegates ReceiveFileQuickDelegates { get; set; }
@@ -139,19 +142,25 @@ namespace ShurikenClient
             {
                 if (state == CpcpService.LoginState.Waiting)
                     m_client.Logout(hostAddress);
-                SetLoginState(CpcpLoginState.NOT_LOGIN, true);
+                SetLoginState(CpcpLoginState.LOGOUT, true);
                 return false;
             }
             HostAddress = hostAddress;
+            MeetingId = Guid.NewGuid().ToString("N");
             m_hostReceiver?.Dispose();
             m_hostReceiver = m_client.ReceiveFromHost(hostAddress, () => SettingsUtils.GetHostRegValues().SaveFolderName);
             m_hostReceiver.Callbacks.Complete = (sender, info) =>
             {
                 ShurikenMetaData meta = ShurikenMetaData.Parse(m_hostMetadata.TryGetValue(info.info.identifier, out string text) ? text : null);
+                if (meta?.ShurikenType == XShurikenType.SECRET_FILE)
+                    SecretFileUtil.Add(info.info.filename, MeetingId);
                 DocumentReceived?.Invoke(meta?.DocumentIdentifier, info.info.filename, meta?.DocumentRevision ?? 0);
             };
             m_hostReceiver.Started = (sender, metadata, file) => m_hostMetadata[file.identifier] = metadata;
             SetLoginState(CpcpLoginState.LOGIN, true);
+            // the host may end the session: CheckLogin notices it
+            m_loginWatch?.Dispose();
+            m_loginWatch = new System.Threading.Timer(_ => CheckLogin(), null, 1000, 1000);
             return true;
         }
 
@@ -159,6 +168,8 @@ namespace ShurikenClient
 
         public void Logout()
         {
+            m_loginWatch?.Dispose();
+            m_loginWatch = null;
             if (HostAddress != null)
                 m_client.Logout(HostAddress);
             m_hostReceiver?.Dispose();
@@ -251,6 +262,7 @@ namespace ShurikenClient
         {
             if (m_quickReceiver == null)
                 return;
+            m_quickReceiver.CancelAll();
             m_quickReceiver.Dispose();
             m_quickReceiver = null;
             m_client.StopQuickReceive();

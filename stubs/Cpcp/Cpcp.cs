@@ -9,7 +9,8 @@
 //   hosts/<host>/screen.png            the host's shared screen, captured about once a second while shared
 //   hosts/<host>/inbox/<client>/       files clients send to the host
 //   hosts/<host>/outbox/<client>/      files the host sends to a client
-//   quick/<client>/<sender>/           files sent to a client waiting for quick sends
+//   quick/<client>/waiting             there while the client waits for quick sends
+//   quick/<client>/<sender>/           files sent to a client for quick receive
 // A transfer writes <name>.meta (size, id, metadata), then <name>.part in chunks, then renames the
 // part to <name>; a receiver that cancels writes <name>.cancel.
 using System;
@@ -247,9 +248,13 @@ namespace CpcpService
                         File.Move(target, saved);
                         File.Delete(meta);
                         m_started.Remove(target);
-                        info.info.filename = saved;
-                        info.kBytesTransferred = info.info.filesize / 1024;
-                        Callbacks.Complete?.Invoke(sender, info);
+                        // the completion's own copy: the started one keeps the sent name
+                        var done = new FileStatusInfo
+                        {
+                            info = new FileDescription { filename = saved, filesize = info.info.filesize, identifier = info.info.identifier },
+                            kBytesTransferred = info.info.filesize / 1024,
+                        };
+                        Callbacks.Complete?.Invoke(sender, done);
                     }
                     else if (File.Exists(target + ".part"))
                     {
@@ -370,22 +375,28 @@ namespace CpcpService
             return new FolderReceiver(Cpcp.HostFolder(host, "outbox", Handle), saveFolder);
         }
 
-        /// <summary>Waits for quick sends from other clients.</summary>
+        private const string WAITING = "waiting";
+
+        /// <summary>Waits for quick sends from other clients (what an earlier wait left is dropped).</summary>
         public FolderReceiver StartQuickReceive(Func<string> saveFolder)
         {
-            return new FolderReceiver(Cpcp.QuickFolder(Handle), saveFolder);
+            try { Directory.Delete(Cpcp.QuickFolder(Handle), true); } catch (IOException) { }
+            var receiver = new FolderReceiver(Cpcp.QuickFolder(Handle), saveFolder);
+            File.WriteAllText(Path.Combine(Cpcp.QuickFolder(Handle), WAITING), "");
+            return receiver;
         }
 
+        /// <summary>Stops waiting: no new sends come; files already on their way go on unless the receiver cancels them.</summary>
         public void StopQuickReceive()
         {
-            try { Directory.Delete(Cpcp.QuickFolder(Handle), true); } catch (IOException) { }
+            File.Delete(Path.Combine(Cpcp.QuickFolder(Handle), WAITING));
         }
 
         /// <summary>The clients waiting for quick sends now.</summary>
         public static string[] QuickReceivers()
         {
             string folder = Path.Combine(Cpcp.Root, "quick");
-            return Directory.Exists(folder) ? Directory.GetDirectories(folder).Select(Path.GetFileName).ToArray() : new string[0];
+            return Directory.Exists(folder) ? Directory.GetDirectories(folder).Where(d => File.Exists(Path.Combine(d, WAITING))).Select(Path.GetFileName).ToArray() : new string[0];
         }
 
         /// <summary>The senders that have started sending to this client's quick folder.</summary>

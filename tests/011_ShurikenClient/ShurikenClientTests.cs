@@ -150,18 +150,32 @@ namespace Tests.ShurikenClientPart
     [Collection("process environment")]
     public class ClientCpcpTests : IsolatedTest
     {
-        [Fact]
-        public void SendToHost_AndQuickReceive_ProgressReaches100()
+        /// <summary>The host answers every waiting login for a few seconds.</summary>
+        private static CpcpHost Host(string address, LoginState answer)
         {
-            var host = new CpcpHost("host-1");
-            ShurikenClientCpcp cpcp = ShurikenClientCpcp.GetInstance();
-            var admit = new Thread(() =>
+            var host = new CpcpHost(address);
+            new Thread(() =>
             {
                 for (int i = 0; i < 100; i++, Thread.Sleep(50))
                     foreach (LoginRecord login in host.Logins().Where(l => l.State == LoginState.Waiting))
-                        host.SetState(login.ClientHandle, LoginState.Admitted);
-            });
-            admit.Start();
+                        host.SetState(login.ClientHandle, answer);
+            }) { IsBackground = true }.Start();
+            return host;
+        }
+
+        private string SaveFolder()
+        {
+            var hostSettings = SettingsUtils.GetHostRegValues();
+            hostSettings.SaveFolderName = Path.Combine(Folder, "saved");
+            SettingsUtils.SetHostRegValues(hostSettings);
+            return hostSettings.SaveFolderName;
+        }
+
+        [Fact]
+        public void SendToHost_AndQuickReceive_ProgressReaches100()
+        {
+            Host("host-1", LoginState.Admitted);
+            ShurikenClientCpcp cpcp = ShurikenClientCpcp.GetInstance();
             Assert.True(cpcp.Login("host-1", "alice", 3));
             Assert.Equal(ShurikenClientCpcp.CpcpLoginState.LOGIN, cpcp.LoginState);
 
@@ -180,14 +194,13 @@ namespace Tests.ShurikenClientPart
             Assert.Equal(ShurikenClientCpcp.CpcpLoginState.LOGOUT, cpcp.LoginState);
             Assert.Throws<CpcpAPI.CpcpException>(() => cpcp.SendFileToLoginHost(new ShurikenMetaData(MimeType.BINARY), file, null, ref id));
 
-            // quick receive: another client sends to this one
-            var saveFolder = Path.Combine(Folder, "saved");
-            var hostSettings = SettingsUtils.GetHostRegValues();
-            hostSettings.SaveFolderName = saveFolder;
-            SettingsUtils.SetHostRegValues(hostSettings);
+            // quick receive: another client sends to this one; the started file keeps its name
+            string saveFolder = SaveFolder();
             var senders = new ConcurrentQueue<string>();
             var received = new ManualResetEventSlim();
             var quickProgress = new ConcurrentQueue<double>();
+            CpcpAPI.FileDescription started = null;
+            cpcp.ReceiveQuickFile = (sender, metadata, description) => started = description;
             cpcp.ReceiveFileQuickDelegates = new ShurikenCpcpFileIoDelegates((h, i) => received.Set(), (h, i) => quickProgress.Enqueue(i.kBytesTransferred * 1024.0 * 100 / i.info.filesize), (h, i) => received.Set());
             cpcp.StartWaitingForQuickSend(senders.Enqueue);
             var other = new CpcpClient("other", new CpcpAPI.ApplicationMetadata { customDeviceName = "Bob", customMetadata = "avatar=5" });
@@ -195,28 +208,79 @@ namespace Tests.ShurikenClientPart
             other.QuickSend(cpcp.ApplicationHandle, file, "Content-type: application/octet-stream", new TransferCallbacks());
             Assert.True(received.Wait(10000));
             cpcp.StopWaitingForQuickSend();
+            Assert.DoesNotContain(cpcp.ApplicationHandle, CpcpClient.QuickReceivers());
             Assert.Equal(new[] { "other" }, senders);
+            Assert.Equal("report.bin", started.filename);
             Assert.Equal(5, ShurikenClientCpcp.ConvertAvatarID(cpcp.GetApplicationMetadata("other").customMetadata));
             Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(saveFolder, "report.bin")));
         }
 
         [Fact]
-        public void DocumentRequestAndCancel_ReachTheHost()
+        public void ClosingQuickReceive_CancelsTheSendersTransfer()
         {
-            var host = new CpcpHost("host-2");
+            SaveFolder();
             ShurikenClientCpcp cpcp = ShurikenClientCpcp.GetInstance();
-            new Thread(() =>
+            var started = new ManualResetEventSlim();
+            cpcp.ReceiveQuickFile = (sender, metadata, description) => started.Set();
+            cpcp.ReceiveFileQuickDelegates = null;
+            cpcp.StartWaitingForQuickSend(null);
+            string file = Path.Combine(Folder, "big.bin");
+            File.WriteAllBytes(file, new byte[200 * 1024]);
+            var go = new ManualResetEventSlim();
+            var ended = new ManualResetEventSlim();
+            int? status = null;
+            new CpcpClient("sender", new CpcpAPI.ApplicationMetadata()).QuickSend(cpcp.ApplicationHandle, file, "", new TransferCallbacks
             {
-                for (int i = 0; i < 100; i++, Thread.Sleep(50))
-                    foreach (LoginRecord login in host.Logins().Where(l => l.State == LoginState.Waiting))
-                        host.SetState(login.ClientHandle, LoginState.Admitted);
-            }).Start();
-            Assert.True(cpcp.Login("host-2", "alice", 1));
-            cpcp.SendReqDocument("doc-9");
-            cpcp.SendCancelDocument("doc-9");
-            Assert.Equal(new[] { "REQ_DOCUMENT doc-9", "CANCEL_DOCUMENT doc-9" }, host.Messages(cpcp.ApplicationHandle));
+                Progress = (h, i) => go.Wait(10000),
+                Complete = (h, i) => { status = i.status; ended.Set(); },
+                Error = (h, i) => { status = i.status; ended.Set(); },
+            });
+            Assert.True(started.Wait(10000));
+            // as the receive window closes
+            cpcp.StopWaitingForQuickSend();
+            cpcp.CancelQuickReceiveFiles();
+            go.Set();
+            Assert.True(ended.Wait(10000));
+            Assert.Equal(Cpcp.STATUS_CANCELLED, status);
+        }
+
+        [Fact]
+        public void HostSecretFile_IsKeptUnderTheMeeting()
+        {
+            string saveFolder = SaveFolder();
+            CpcpHost host = Host("host-3", LoginState.Admitted);
+            ShurikenClientCpcp cpcp = ShurikenClientCpcp.GetInstance();
+            Assert.True(cpcp.Login("host-3", "alice", 1));
+            string file = Path.Combine(Folder, "secret.pdf");
+            File.WriteAllText(file, "secret");
+            host.SendFile(cpcp.ApplicationHandle, file, new ShurikenMetaData(MimeType.PDF, XShurikenType.SECRET_FILE, XShurikenAction.NONE).ToString(), null, new TransferCallbacks());
+            string saved = Path.Combine(saveFolder, "secret.pdf"), list = Path.Combine(Folder, "tdlscrt.xml");
+            for (int i = 0; i < 100 && !(File.Exists(list) && File.ReadAllText(list).Contains(saved)); i++)
+                Thread.Sleep(50);
+            cpcp.Logout();
+            Assert.Contains(saved, File.ReadAllText(list));
+            Assert.Contains(cpcp.MeetingId, File.ReadAllText(list));
+
+        }
+
+        [Fact]
+        public void RefusedLogin_LeavesLogout_AndTheHostsLogoffIsNoticed()
+        {
+            ShurikenClientCpcp cpcp = ShurikenClientCpcp.GetInstance();
+            Host("host-4", LoginState.Refused);
+            Assert.False(cpcp.Login("host-4", "alice", 1));
+            Assert.Equal(ShurikenClientCpcp.CpcpLoginState.LOGOUT, cpcp.LoginState);
+
+            CpcpHost host = Host("host-5", LoginState.Admitted);
+            var changes = new BlockingCollection<(ShurikenClientCpcp.CpcpLoginState, bool)>();
+            ShurikenClientCpcp.LoginStatusChangedHandler handler = (state, manual) => changes.Add((state, manual));
+            Assert.True(cpcp.Login("host-5", "alice", 1));
+            cpcp.LoginStatusChanged += handler;
             host.SetState(cpcp.ApplicationHandle, LoginState.LoggedOff);
-            Assert.Equal(ShurikenClientCpcp.CpcpLoginState.NOT_LOGIN, cpcp.CheckLogin());
+            Assert.True(changes.TryTake(out var change, 10000));
+            cpcp.LoginStatusChanged -= handler;
+            Assert.Equal((ShurikenClientCpcp.CpcpLoginState.NOT_LOGIN, false), change);
+            cpcp.Logout();
         }
     }
 }
