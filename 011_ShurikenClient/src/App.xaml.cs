@@ -26,12 +26,6 @@ namespace ShurikenClient
             get { return Path.Combine(Path.GetDirectoryName(ApplicationModulePath), "Images"); }
         }
 
-        /// <summary>The log of this run, once the application has started.</summary>
-        public static ShurikenClient.Log AppLog
-        {
-            get { return s_log; }
-        }
-
         public static void Log(ShurikenClient.Log.LogLevel level, string tag, string msg)
         {
             s_log?.AddLog(level, tag, msg);

@@ -24,6 +24,8 @@ namespace ShurikenClient {
          * 撮影画像が履歴表示され、ボタンを押すことでjpegで保存したり、pdfにまとめたりできる
         */
         public bool IsHistoryAreaShown { get; private set; }
+        /// <summary>A capture is shown (pen and eraser draw on it).</summary>
+        public bool HasCaptureImage { get { return CaptureImage != null; } }
         public bool IsCaptureImageSaved {
             get;
             private set;

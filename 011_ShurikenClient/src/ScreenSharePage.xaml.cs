@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using CpcpService;
@@ -11,13 +10,12 @@ using CpcpService;
 namespace ShurikenClient
 {
     /// <summary>The host's shared screen as the CPCP service delivers it; in POINTER mode a click points at the host's screen.</summary>
-    public class ScreenSharePage : Page
+    public partial class ScreenSharePage : Page
     {
         public enum PAGE_MODE { NORMAL, POINTER }
 
         public PAGE_MODE Mode { get; private set; } = PAGE_MODE.NORMAL;
 
-        private readonly Image m_image = new Image { Stretch = Stretch.Uniform };
         private readonly DispatcherTimer m_timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
         private string m_screenFile;
         private DateTime m_shown;
@@ -25,9 +23,8 @@ namespace ShurikenClient
 
         public ScreenSharePage()
         {
-            Content = new Grid { Background = Brushes.Black, Children = { m_image } };
+            InitializeComponent();
             m_timer.Tick += (s, e) => Refresh();
-            m_image.MouseLeftButtonDown += Image_MouseLeftButtonDown;
         }
 
         public void Start(string host, object pointer)
@@ -42,7 +39,7 @@ namespace ShurikenClient
         public void Stop()
         {
             m_timer.Stop();
-            m_image.Source = null;
+            screenImage.Source = null;
         }
 
         public void ChangeMode(PAGE_MODE mode)
@@ -58,7 +55,7 @@ namespace ShurikenClient
             try
             {
                 m_shown = File.GetLastWriteTimeUtc(m_screenFile);
-                m_image.Source = BitmapFrame.Create(new MemoryStream(File.ReadAllBytes(m_screenFile)), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                screenImage.Source = BitmapFrame.Create(new MemoryStream(File.ReadAllBytes(m_screenFile)), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
             catch (Exception)
             {
@@ -68,10 +65,10 @@ namespace ShurikenClient
 
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (Mode != PAGE_MODE.POINTER || m_pointer == null || m_image.ActualWidth <= 0)
+            if (Mode != PAGE_MODE.POINTER || m_pointer == null || screenImage.ActualWidth <= 0)
                 return;
-            Point p = e.GetPosition(m_image);
-            m_pointer.MoveToCursor((int)p.X, (int)p.Y, (int)m_image.ActualWidth, (int)m_image.ActualHeight);
+            Point p = e.GetPosition(screenImage);
+            m_pointer.MoveToCursor((int)p.X, (int)p.Y, (int)screenImage.ActualWidth, (int)screenImage.ActualHeight);
         }
     }
 }

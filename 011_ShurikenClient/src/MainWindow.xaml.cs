@@ -1,17 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
-using System.Windows.Navigation;
+using System.Windows.Threading;
+using CpcpService;
 using ShurikenClient.SubMenu;
 
 namespace ShurikenClient
 {
     /// <summary>The client's toolbar and page host: the capture memo page and the host's shared screen.</summary>
-    public class MainWindow : Window
+    public partial class MainWindow : Window
     {
         public enum CONTROL_MODE { DISABLE, CONTROLABLE, REQUEST, UNCONTROLABLE }
 
@@ -30,77 +32,80 @@ namespace ShurikenClient
         public EraserSubMenuWindow PenSubMenuWindow;
         public EraserMenuWindow EraserWindow;
 
-        public readonly ToggleButton shareTab = new ToggleButton { Content = "Shared screen" };
-        public readonly ToggleButton captureTab = new ToggleButton { Content = "Capture memo", IsChecked = true };
-        public readonly ToggleButton penBtn = new ToggleButton { Content = "Pen" };
-        public readonly ToggleButton pointerBtn = new ToggleButton { Content = "Eraser" };
-        public readonly ToggleButton handBtn = new ToggleButton { Content = "Hand", IsChecked = true };
-        public readonly ToggleButton remoconBtn = new ToggleButton { Content = "Remote" };
-        public readonly Button zoomoutBtn = new Button { Content = "−" };
-        public readonly Button zoominBtn = new Button { Content = "+" };
-        public readonly Button fitBtn = new Button { Content = "Fit" };
-
         public readonly ScreenSharePage SharePage = new ScreenSharePage();
         public readonly ScreenCapturePage CapturePage = new ScreenCapturePage();
 
-        private readonly Button homeBtn = new Button { Content = "Home" };
-        private readonly Button fileBtn = new Button { Content = "File" };
-        private readonly Button cameraBtn = new Button { Content = "Capture" };
-        private readonly Button captureSaveBtn = new Button { Content = "Save" };
-        private readonly ToggleButton captureMemoBtn = new ToggleButton { Content = "History" };
-        private readonly Button moreBtn = new Button { Content = "…" };
-        private readonly StackPanel toolbar = new StackPanel { Orientation = Orientation.Horizontal };
-        private readonly Frame frame = new Frame { NavigationUIVisibility = NavigationUIVisibility.Hidden };
-        private int m_eraserWidth = 16;
+        /// <summary>The eraser's width (8, 16 or 32).</summary>
+        public int EraserWidth { get; private set; } = 16;
+
         private readonly System.Windows.Ink.DrawingAttributes m_ink = new System.Windows.Ink.DrawingAttributes { Color = System.Windows.Media.Colors.Black, Width = 4, Height = 4 };
         private MyPointerClient m_pointer;
+        /// <summary>The host's documents by identifier and the revision last seen; a new one lights the File menu's Documents.</summary>
+        private readonly Dictionary<string, int> m_documentRevisions = new Dictionary<string, int>();
+        private bool m_haveNewDocument;
+        private readonly DispatcherTimer m_documentTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
 
         public MainWindow()
         {
-            Title = ShurikenClient.Properties.Resources.ApplicationName;
-            Width = 1024;
-            Height = 720;
-            var dock = new DockPanel();
-            DockPanel.SetDock(toolbar, Dock.Top);
-            dock.Children.Add(toolbar);
-            dock.Children.Add(frame);
-            Content = dock;
-            foreach (ButtonBase button in new ButtonBase[] { homeBtn, fileBtn, shareTab, captureTab, penBtn, pointerBtn, handBtn, remoconBtn, zoomoutBtn, zoominBtn, fitBtn, cameraBtn, captureSaveBtn, captureMemoBtn, moreBtn })
-                toolbar.Children.Add(button);
-
-            homeBtn.Click += (s, e) => ShowMenu(HomeWindow = new HomeMenuWindow(MenuSIZE == 0));
-            fileBtn.Click += (s, e) => ShowMenu(FileWindow = new FileMenuWindow(MenuSIZE == 0, false));
-            shareTab.Click += shareTab_Click;
-            captureTab.Click += captureTab_Click;
-            penBtn.Click += (s, e) => ChagenPenMode(penBtn);
-            pointerBtn.Click += (s, e) =>
-            {
-                if (shareTab.IsChecked == true)
-                {
-                    SharePage.ChangeMode(ScreenSharePage.PAGE_MODE.POINTER);
-                    SelectBtn(pointerBtn);
-                }
-                else
-                {
-                    ShowSubMenu(SUBMENU_TYPE.ERASER, pointerBtn, false);
-                }
-            };
-            handBtn.Click += handBtn_Click;
-            remoconBtn.Click += remoconBtn_Click;
-            zoomoutBtn.Click += zoomoutBtn_Click;
-            zoominBtn.Click += zoominBtn_Click;
-            fitBtn.Click += fitBtn_Click;
-            cameraBtn.Click += cameraBtn_Click;
-            captureSaveBtn.Click += captureSaveBtn_Click;
-            captureMemoBtn.Click += captureMemoBtn_Click;
-            moreBtn.Click += (s, e) => new WrapMenuWindow { Owner = this }.Show();
-
+            InitializeComponent();
             ShurikenClientCpcp cpcp = ShurikenClientCpcp.GetInstance();
             cpcp.LoginStatusChanged += (state, manual) => Dispatcher.BeginInvoke(new Action(() => LoginChanged(state)));
             cpcp.DocumentReceived += (id, path, revision) => Dispatcher.BeginInvoke(new Action(() =>
                 ToastWindow.ShowToast(this, Path.GetFileName(path), ToastWindow.Sound.FileReceive)));
+            m_documentTimer.Tick += (s, e) => CheckDocuments();
+            m_documentTimer.Start();
             frame.Navigate(CapturePage);
             LoginChanged(cpcp.LoginState);
+        }
+
+        private void homeBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShowMenu(HomeWindow = new HomeMenuWindow(MenuSIZE == 0));
+        }
+
+        private void fileBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShowMenu(FileWindow = new FileMenuWindow(MenuSIZE == 0, m_haveNewDocument));
+        }
+
+        private void penBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ChagenPenMode(penBtn);
+        }
+
+        private void pointerBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (shareTab.IsChecked == true)
+            {
+                SharePage.ChangeMode(ScreenSharePage.PAGE_MODE.POINTER);
+                SelectBtn(pointerBtn);
+            }
+            else
+            {
+                ShowSubMenu(SUBMENU_TYPE.ERASER, pointerBtn, false);
+            }
+        }
+
+        private void moreBtn_Click(object sender, RoutedEventArgs e)
+        {
+            new WrapMenuWindow { Owner = this }.Show();
+        }
+
+        /// <summary>Flags a new document when the host's list gains a document or a revision.</summary>
+        private void CheckDocuments()
+        {
+            ShurikenClientCpcp cpcp = ShurikenClientCpcp.GetInstance();
+            if (cpcp.LoginState != ShurikenClientCpcp.CpcpLoginState.LOGIN)
+                return;
+            foreach (DocumentEntry entry in CpcpClient.Documents(cpcp.HostAddress))
+            {
+                if (m_documentRevisions.TryGetValue(entry.Identifier, out int seen) && seen >= entry.Revision)
+                    continue;
+                m_documentRevisions[entry.Identifier] = entry.Revision;
+                m_haveNewDocument = true;
+                if (FileWindow != null)
+                    FileWindow.HaveNewDocument = true;
+            }
         }
 
         private void ShowMenu(Window menu)
@@ -121,6 +126,8 @@ namespace ShurikenClient
             m_pointer = loggedIn && host != null ? new MyPointerClient(host, port > 0 ? port : 50011) : null;
             if (!loggedIn)
                 DisconnectScreenShare();
+            else
+                m_documentRevisions.Clear();
         }
 
         /// <summary>0 large, 1 small: the size of the toolbar and of the menus opened from it.</summary>
@@ -137,9 +144,11 @@ namespace ShurikenClient
             }
         }
 
-        /// <summary>Checks one of pen, pointer/eraser and hand, and puts the page in that mode.</summary>
+        /// <summary>Checks one of pen, pointer/eraser and hand, and puts the page in that mode (pen and eraser only on a capture).</summary>
         public void SelectBtn(ToggleButton button)
         {
+            if (shareTab.IsChecked != true && button != handBtn && !CapturePage.HasCaptureImage)
+                button = handBtn;
             foreach (ToggleButton tool in new[] { penBtn, pointerBtn, handBtn })
                 tool.IsChecked = tool == button;
             if (shareTab.IsChecked == true)
@@ -147,10 +156,11 @@ namespace ShurikenClient
                 SharePage.ChangeMode(button == pointerBtn ? ScreenSharePage.PAGE_MODE.POINTER : ScreenSharePage.PAGE_MODE.NORMAL);
                 return;
             }
+            // the page scales the ink it is given: a copy keeps the pen's own width
             if (button == penBtn)
-                CapturePage.UseInk(m_ink);
+                CapturePage.UseInk(m_ink.Clone());
             else if (button == pointerBtn)
-                CapturePage.UseEraser(m_eraserWidth);
+                CapturePage.UseEraser(EraserWidth);
             else
                 CapturePage.UseHand();
         }
@@ -175,7 +185,7 @@ namespace ShurikenClient
                 ChagenPenMode(button);
                 return;
             }
-            EraserWindow = new EraserMenuWindow(MenuSIZE == 0, m_eraserWidth == 8 ? EraserMenuWindow.EraserType.Eraser1 : m_eraserWidth == 32 ? EraserMenuWindow.EraserType.Eraser3 : EraserMenuWindow.EraserType.Eraser2) { Owner = this };
+            EraserWindow = new EraserMenuWindow(MenuSIZE == 0, EraserWidth == 8 ? EraserMenuWindow.EraserType.Eraser1 : EraserWidth == 32 ? EraserMenuWindow.EraserType.Eraser3 : EraserMenuWindow.EraserType.Eraser2) { Owner = this };
             EraserWindow.ShowDialog();
             EraserWindow = null;
             if (CapturePage.GetCaptureMode() == ScreenCapturePage.CaptureMode.Eraser)
@@ -187,8 +197,8 @@ namespace ShurikenClient
         /// <summary>Erases with an eraser of that width (8, 16 or 32).</summary>
         public void SetEraserMode(int width)
         {
-            m_eraserWidth = width;
-            CapturePage.UseEraser(width);
+            EraserWidth = width;
+            SelectBtn(pointerBtn);
         }
 
         /// <summary>The remote operation menu opened (true) or closed (false).</summary>
@@ -243,6 +253,7 @@ namespace ShurikenClient
 
         public void ShowDocumentWindow()
         {
+            m_haveNewDocument = false;
             new DocumentWindow(MenuSIZE == 0) { Owner = this }.Show();
         }
 
@@ -343,6 +354,7 @@ namespace ShurikenClient
                 png.Position = 0;
                 BitmapSource image = BitmapFrame.Create(png, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 CapturePage.SetCaptureImage(image);
+                CapturePage.ZoomFitImage();
             }
             captureTab_Click(sender, e);
         }
