@@ -42,7 +42,7 @@ namespace Shuriken
             m_context = SynchronizationContext.Current;
             m_documents.GetShurikenDocuments().CollectionChanged += (s, e) => PublishDocuments();
             PublishDocuments();
-            m_logonUsers.CollectionChanged += (s, e) => ShareScreen(m_logonUsers.Count > 0);
+            m_logonUsers.CollectionChanged += ShareScreen;
             if (poll)
                 m_timer = new Timer(_ => Post(Poll), null, 0, 500);
         }
@@ -309,16 +309,21 @@ namespace Shuriken
             }
         }
 
-        /// <summary>Shares the display of the settings (ScreenShareDisplayNo, at ScreenShareRatio) while any user is logged on.</summary>
-        private void ShareScreen(bool share)
+        /// <summary>
+        /// Shares the display of the settings (ScreenShareDisplayNo, at ScreenShareRatio) from the
+        /// first logged-on user until none is left.
+        /// </summary>
+        private void ShareScreen(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            if (!share)
+            if (m_logonUsers.Count == 0)
             {
                 m_host.StopScreenShare();
-                return;
             }
-            Settings settings = SettingsUtils.GetRegValues();
-            m_host.StartScreenShare(System.Windows.Forms.Screen.AllScreens[settings.ScreenShareDisplayNo].Bounds, settings.ScreenShareRatio);
+            else if (m_logonUsers.Count == 1 && e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
+            {
+                Settings settings = SettingsUtils.GetRegValues();
+                m_host.StartScreenShare(System.Windows.Forms.Screen.AllScreens[settings.ScreenShareDisplayNo].Bounds, settings.ScreenShareRatio);
+            }
         }
     }
 }

@@ -117,6 +117,13 @@ namespace CpcpService
             return ReadXml<ApplicationMetadata>(Path.Combine(Root, "apps", handle + ".xml"));
         }
 
+        /// <summary>Cancels the transfer into a target file while it is on its way.</summary>
+        public static void Cancel(string target)
+        {
+            if (File.Exists(target + ".meta"))
+                File.WriteAllText(target + ".cancel", "");
+        }
+
         /// <summary>
         /// Sends a file into a folder on a thread of its own: progress per chunk, then complete, or
         /// error when it can't be read or written or the receiver cancels. Returns the transfer's id.
@@ -201,9 +208,7 @@ namespace CpcpService
         /// <summary>Cancels an incoming file of a sender.</summary>
         public void Cancel(string senderHandle, string fileName)
         {
-            string target = Path.Combine(m_folder, senderHandle, fileName);
-            if (File.Exists(target + ".meta"))
-                File.WriteAllText(target + ".cancel", "");
+            Cpcp.Cancel(Path.Combine(m_folder, senderHandle, fileName));
         }
 
         public void CancelAll()
@@ -459,9 +464,7 @@ namespace CpcpService
         /// <summary>Cancels a file being sent to a client.</summary>
         public void CancelSend(string clientHandle, string fileName)
         {
-            string target = Cpcp.HostFolder(Address, "outbox", clientHandle, fileName);
-            if (File.Exists(target + ".meta"))
-                File.WriteAllText(target + ".cancel", "");
+            Cpcp.Cancel(Cpcp.HostFolder(Address, "outbox", clientHandle, fileName));
         }
 
         private Timer m_screenTimer;

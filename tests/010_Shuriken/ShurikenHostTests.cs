@@ -98,8 +98,7 @@ namespace Tests.ShurikenHostPart
                 service.LowVersionClientsFound += () => older++;
                 var oldClient = new CpcpClient("old", new CpcpAPI.ApplicationMetadata());
                 var newClient = new CpcpClient("new", new CpcpAPI.ApplicationMetadata());
-                var logins = new[] { new Thread(() => oldClient.Login("host-s", "Old", "", "1.5", 20000)), new Thread(() => newClient.Login("host-s", "New", "", "2.0", 20000)) };
-                foreach (Thread t in logins) t.Start();
+                var logins = new[] { Login(oldClient, "host-s", "1.5"), Login(newClient, "host-s", "2.0") };
                 WaitFor(() => { service.Poll(); return service.GetUserForAdmitLogon().Count == 2; });
                 Assert.True(requests >= 1);
 
@@ -134,8 +133,7 @@ namespace Tests.ShurikenHostPart
             using (var service = created)
             {
                 var client = new CpcpClient("c1", new CpcpAPI.ApplicationMetadata());
-                var login = new Thread(() => client.Login("host-t", "C1", "", "1.0", 20000));
-                login.Start();
+                Thread login = Login(client, "host-t", "1.0");
                 WaitFor(() => { service.Poll(); return service.GetUserForAdmitLogon().Count == 1; });
                 service.LogonUser(service.GetUserForAdmitLogon()[0]);
                 login.Join();
@@ -194,9 +192,7 @@ namespace Tests.ShurikenHostPart
             using (var service = new ShurikenService("host-d", new Version(1, 0), poll: false))
             {
                 var cpcp = global::ShurikenClient.ShurikenClientCpcp.GetInstance();
-                var hostSettings = global::ShurikenClient.SettingsUtils.GetHostRegValues();
-                hostSettings.SaveFolderName = Path.Combine(Folder, "saved");
-                global::ShurikenClient.SettingsUtils.SetHostRegValues(hostSettings);
+                SaveFolder();
                 var login = new Thread(() => cpcp.Login("host-d", "alice", 1));
                 login.Start();
                 WaitFor(() => { service.Poll(); return service.GetUserForAdmitLogon().Count == 1; });

@@ -34,6 +34,15 @@ namespace Tests.ShurikenClientPart
             Environment.SetEnvironmentVariable("TEMP", m_saved[1]);
         }
 
+        /// <summary>Files the host and nearby PCs send are saved in this test's folder.</summary>
+        protected string SaveFolder()
+        {
+            var hostSettings = SettingsUtils.GetHostRegValues();
+            hostSettings.SaveFolderName = Path.Combine(Folder, "saved");
+            SettingsUtils.SetHostRegValues(hostSettings);
+            return hostSettings.SaveFolderName;
+        }
+
         protected string Jpeg(string name, int width, int height)
         {
             string path = Path.Combine(Folder, name);
@@ -161,14 +170,6 @@ namespace Tests.ShurikenClientPart
                         host.SetState(login.ClientHandle, answer);
             }) { IsBackground = true }.Start();
             return host;
-        }
-
-        private string SaveFolder()
-        {
-            var hostSettings = SettingsUtils.GetHostRegValues();
-            hostSettings.SaveFolderName = Path.Combine(Folder, "saved");
-            SettingsUtils.SetHostRegValues(hostSettings);
-            return hostSettings.SaveFolderName;
         }
 
         [Fact]
