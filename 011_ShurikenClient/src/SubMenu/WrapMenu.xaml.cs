@@ -190,6 +190,8 @@ namespace ShurikenClient.SubMenu
                     break;
                 }
             }
+            this.penBtn.Visibility = isVisiblePenBtn ? Visibility.Visible : Visibility.Collapsed;
+            this.pointerBtn.Visibility = isVisibleEraserBtn ? Visibility.Visible : Visibility.Collapsed;
             this.Width = findwidth;
             this.Height = (double)FindResource("Height");
             this.BackgroundPath.Style = findPath;
