@@ -128,7 +128,8 @@ namespace Shuriken
                 return;
             }
 
-            Service = new ShurikenService(ConfigurationManager.AppSettings["CpcpHostAddress"] ?? "127.0.0.1", Assembly.GetExecutingAssembly().GetName().Version);
+            bool resident = file == null && !pensoft && semaphore == null;
+            Service = new ShurikenService(ConfigurationManager.AppSettings["CpcpHostAddress"] ?? "127.0.0.1", Assembly.GetExecutingAssembly().GetName().Version, resident: resident);
             RequiredConnectionWindow requiredWindow = null;
             Service.RequiredPermissionWindowRect = () => requiredWindow == null ? (Rect?)null : new Rect(requiredWindow.Left, requiredWindow.Top, requiredWindow.ActualWidth, requiredWindow.ActualHeight);
             Service.AdmitRequested += () =>
@@ -155,7 +156,7 @@ namespace Shuriken
                 forceLogOff.Show();
             };
 
-            if (file == null && !pensoft && semaphore == null)
+            if (resident)
             {
                 // resident host: the service runs while the main window is open
                 ShutdownMode = ShutdownMode.OnMainWindowClose;

@@ -26,6 +26,10 @@ namespace Shuriken
         private readonly SynchronizationContext m_context;
         private readonly ShurikenDocumentManager m_documents = new ShurikenDocumentManager();
         private readonly List<ShurikenDocumentSender> m_documentSenders = new List<ShurikenDocumentSender>();
+        /// <summary>Named while a resident host runs: it alone serves the documents.</summary>
+        private const string ResidentHostMutexName = "ShurikenResidentHost";
+        private readonly Mutex m_residentHost;
+        private readonly bool m_servesDocuments;
 
         /// <summary>Raised (on the creating thread's context) when a client asks to connect.</summary>
         public event Action AdmitRequested;
@@ -35,13 +39,26 @@ namespace Shuriken
         public Func<Rect?> RequiredPermissionWindowRect;
 
 
-        public ShurikenService(string address, Version version, bool poll = true)
+        /// <param name="resident">
+        /// The resident host (started without a file, /pensoft or /sem); while one runs, a host
+        /// started to send files leaves the document list and the clients' messages to it.
+        /// </param>
+        public ShurikenService(string address, Version version, bool poll = true, bool resident = false)
         {
             m_host = new CpcpHost(address);
             m_version = version;
             m_context = SynchronizationContext.Current;
-            m_documents.GetShurikenDocuments().CollectionChanged += (s, e) => PublishDocuments();
-            PublishDocuments();
+            Mutex residentHost = null;
+            if (resident)
+                m_residentHost = new Mutex(false, ResidentHostMutexName);
+            else if (Mutex.TryOpenExisting(ResidentHostMutexName, out residentHost))
+                residentHost.Dispose();
+            m_servesDocuments = resident || residentHost == null;
+            if (m_servesDocuments)
+            {
+                m_documents.GetShurikenDocuments().CollectionChanged += (s, e) => PublishDocuments();
+                PublishDocuments();
+            }
             m_logonUsers.CollectionChanged += ShareScreen;
             if (poll)
                 m_timer = new Timer(_ => Post(Poll), null, 0, 500);
@@ -51,6 +68,7 @@ namespace Shuriken
         {
             m_timer?.Dispose();
             m_host.StopScreenShare();
+            m_residentHost?.Dispose();
         }
 
         private void Post(Action action)
@@ -89,8 +107,8 @@ namespace Shuriken
 
         /// <summary>
         /// Reads the CPCP logins: new requests wait for admission; clients admitted elsewhere (another
-        /// host process) are listed; clients that logged off leave the lists. Then the logged-on
-        /// users' document requests.
+        /// host process) are listed; clients that logged off leave the lists. Then, unless a resident
+        /// host serves them, the logged-on users' document requests.
         /// </summary>
         public void Poll()
         {
@@ -120,6 +138,8 @@ namespace Shuriken
                 AdmitRequested?.Invoke();
             if (older)
                 LowVersionClientsFound?.Invoke();
+            if (!m_servesDocuments)
+                return;
             foreach (User user in m_logonUsers.ToArray())
                 ReadMessages(user);
             SendReservedDocuments();

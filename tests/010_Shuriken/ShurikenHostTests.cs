@@ -178,8 +178,11 @@ namespace Tests.ShurikenHostPart
             }
         }
 
-        [Fact]
-        public void Service_SendsARequestedDocument_DropsACancelledRequest()
+        /// <summary>
+        /// Shares plan.pdf (d1) and memo.png (d2), logs the client on through the host, asks for d2,
+        /// lets a host started to send (if withSendStart) poll, cancels d2 and asks for d1; only d1 arrives.
+        /// </summary>
+        private void RequestPlanCancelMemo(string host, bool withSendStart)
         {
             string plan = Path.Combine(Folder, "plan.pdf"), memo = Path.Combine(Folder, "memo.png");
             File.WriteAllBytes(plan, Enumerable.Range(0, 50000).Select(i => (byte)i).ToArray());
@@ -189,32 +192,48 @@ namespace Tests.ShurikenHostPart
                 new ShurikenDocument { Identifier = "d1", FileName = "plan.pdf", TemporaryFilePath = plan, Revision = 2 },
                 new ShurikenDocument { Identifier = "d2", FileName = "memo.png", TemporaryFilePath = memo },
             });
-            using (var service = new ShurikenService("host-d", new Version(1, 0), poll: false))
+            using (var service = new ShurikenService(host, new Version(1, 0), poll: false, resident: withSendStart))
+            using (var sending = withSendStart ? new ShurikenService(host, new Version(1, 0), poll: false) : null)
             {
                 var cpcp = global::ShurikenClient.ShurikenClientCpcp.GetInstance();
                 SaveFolder();
-                var login = new Thread(() => cpcp.Login("host-d", "alice", 1));
+                var login = new Thread(() => cpcp.Login(host, "alice", 1));
                 login.Start();
                 WaitFor(() => { service.Poll(); return service.GetUserForAdmitLogon().Count == 1; });
                 service.LogonUser(service.GetUserForAdmitLogon()[0]);
                 login.Join();
-                Assert.Equal(new[] { "memo.png", "plan.pdf" }, CpcpClient.Documents("host-d").Select(d => d.FileName).OrderBy(n => n));
+                Assert.Equal(new[] { "memo.png", "plan.pdf" }, CpcpClient.Documents(host).Select(d => d.FileName).OrderBy(n => n));
 
                 var received = new ConcurrentQueue<(string, string, int)>();
                 global::ShurikenClient.ShurikenClientCpcp.DocumentReceivedHandler handler = (id, path, revision) => received.Enqueue((id, path, revision));
                 cpcp.DocumentReceived += handler;
                 cpcp.SendReqDocument("d2");
+                sending?.Poll();
+                sending?.Poll();
                 cpcp.SendCancelDocument("d2");
                 cpcp.SendReqDocument("d1");
-                WaitFor(() => { service.Poll(); return received.Count > 0; });
+                WaitFor(() => { sending?.Poll(); service.Poll(); return received.Count > 0; });
+                Thread.Sleep(500);
                 cpcp.DocumentReceived -= handler;
                 cpcp.Logout();
                 var (identifier, file, rev) = received.Single();
                 Assert.Equal(("d1", 2), (identifier, rev));
                 Assert.Equal(File.ReadAllBytes(plan), File.ReadAllBytes(file));
                 Assert.False(File.Exists(Path.Combine(Folder, "saved", "memo.png")));
-                Assert.Empty(Directory.GetFiles(Cpcp.HostFolder("host-d", "outbox", cpcp.ApplicationHandle), "memo.png*"));
+                Assert.Empty(Directory.GetFiles(Cpcp.HostFolder(host, "outbox", cpcp.ApplicationHandle), "memo.png*"));
             }
+        }
+
+        [Fact]
+        public void Service_SendsARequestedDocument_DropsACancelledRequest()
+        {
+            RequestPlanCancelMemo("host-d", false);
+        }
+
+        [Fact]
+        public void Service_StartedToSend_LeavesDocumentRequestsToTheResidentHost()
+        {
+            RequestPlanCancelMemo("host-r", true);
         }
 
         [Fact]
