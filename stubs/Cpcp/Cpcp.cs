@@ -12,7 +12,8 @@
 //   quick/<client>/waiting             there while the client waits for quick sends
 //   quick/<client>/<sender>/           files sent to a client for quick receive
 // A transfer writes <name>.meta (size, id, metadata), then <name>.part in chunks, then renames the
-// part to <name>; a receiver that cancels writes <name>.cancel.
+// part to <name>; a receiver that cancels writes <name>.cancel. While a <name>.meta is there, another
+// file of that name goes as "<name> (n)".
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -134,11 +135,13 @@ namespace CpcpService
             var info = new FileStatusInfo { info = new FileDescription { filename = fileName ?? Path.GetFileName(path), identifier = id } };
             new Thread(() =>
             {
-                string target = Path.Combine(targetFolder, info.info.filename);
+                string target = null;
                 try
                 {
                     Directory.CreateDirectory(targetFolder);
                     info.info.filesize = new FileInfo(path).Length;
+                    target = Claim(targetFolder, info.info.filename);
+                    info.info.filename = Path.GetFileName(target);
                     File.WriteAllLines(target + ".meta", new[] { "size=" + info.info.filesize, "id=" + id, metadata ?? "" });
                     using (var source = File.OpenRead(path))
                     using (var part = new FileStream(target + ".part", FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
@@ -166,13 +169,34 @@ namespace CpcpService
                 }
                 catch (Exception e)
                 {
-                    foreach (string leftover in new[] { target + ".part", target + ".meta", target + ".cancel" })
+                    foreach (string leftover in target == null ? new string[0] : new[] { target + ".part", target + ".meta", target + ".cancel" })
                         try { File.Delete(leftover); } catch (Exception) { }
                     info.status = e is OperationCanceledException ? STATUS_CANCELLED : STATUS_FAILED;
                     callbacks.Error?.Invoke(senderHandle, info);
                 }
             }) { IsBackground = true, Name = "CPCP send " + info.info.filename }.Start();
             return id;
+        }
+
+        /// <summary>
+        /// Claims a target in the folder by creating its .meta; while a file of that name is on its
+        /// way or not yet taken (its .meta is there), the next free "name (n).ext" is taken.
+        /// </summary>
+        private static string Claim(string folder, string fileName)
+        {
+            string target = Path.Combine(folder, fileName);
+            for (int n = 2; ; n++)
+            {
+                try
+                {
+                    new FileStream(target + ".meta", FileMode.CreateNew).Dispose();
+                    return target;
+                }
+                catch (IOException) when (File.Exists(target + ".meta"))
+                {
+                    target = Path.Combine(folder, Path.GetFileNameWithoutExtension(fileName) + " (" + n + ")" + Path.GetExtension(fileName));
+                }
+            }
         }
     }
 
@@ -411,8 +435,15 @@ namespace CpcpService
             return Directory.Exists(folder) ? Directory.GetDirectories(folder).Select(Path.GetFileName).ToArray() : new string[0];
         }
 
+        /// <summary>Sends a file to a client waiting for quick sends; one that isn't waiting gets nothing, and the send ends in error.</summary>
         public string QuickSend(string receiverHandle, string path, string metadata, TransferCallbacks callbacks)
         {
+            if (!File.Exists(Path.Combine(Cpcp.QuickFolder(receiverHandle), WAITING)))
+            {
+                var info = new FileStatusInfo { info = new FileDescription { filename = Path.GetFileName(path), identifier = Guid.NewGuid().ToString("N") }, status = Cpcp.STATUS_FAILED };
+                ThreadPool.QueueUserWorkItem(_ => callbacks.Error?.Invoke(Handle, info));
+                return info.info.identifier;
+            }
             return Cpcp.SendFile(Handle, path, Path.Combine(Cpcp.QuickFolder(receiverHandle), Handle), metadata, null, callbacks);
         }
     }
