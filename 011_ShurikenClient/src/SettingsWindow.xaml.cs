@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace ShurikenClient
 {
-    /// <summary>The settings the windows read: menu size, save folder, capture export folder.</summary>
+    /// <summary>The settings the windows read: menu size and save folder.</summary>
     public partial class SettingsWindow : Window
     {
         private readonly Settings m_settings = (Settings)SettingsUtils.GetRegValues().Clone();
@@ -14,13 +14,11 @@ namespace ShurikenClient
             Style = (Style)FindResource("WindowLarge");
             LargeMenusCheck.IsChecked = m_settings.IsMenuSizeLarge;
             SaveFolderText.Text = m_host.SaveFolderName ?? "";
-            ExportFolderText.Text = m_settings.HistoryExportFolderName ?? "";
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
             m_settings.IsMenuSizeLarge = LargeMenusCheck.IsChecked == true;
-            m_settings.HistoryExportFolderName = ExportFolderText.Text.Trim();
             SettingsUtils.SetRegValues(m_settings);
             m_host.SaveFolderName = SaveFolderText.Text.Trim();
             SettingsUtils.SetHostRegValues(m_host);

@@ -8,12 +8,12 @@ class Program
 {
     static int Main(string[] args)
     {
-        var selection = (CommChannelSelectionType)Enum.Parse(typeof(CommChannelSelectionType), args.Length > 0 ? args[0] : "Automatic", true);
         string ip = args.Length > 1 ? args[1] : null;
-        Console.WriteLine("Selection " + selection + (CommChannelUtilities.IsChannelSelectionTypeValid(selection) ? "" : " (not a valid selection)"));
         System.Collections.Generic.List<System.Net.NetworkInformation.NetworkInterface> adapters;
         try
         {
+            var selection = (CommChannelSelectionType)Enum.Parse(typeof(CommChannelSelectionType), args.Length > 0 ? args[0] : "Automatic", true);
+            Console.WriteLine("Selection " + selection + (CommChannelUtilities.IsChannelSelectionTypeValid(selection) ? "" : " (not a valid selection)"));
             adapters = CommChannelUtilities.GetChannelList(selection, ip);
         }
         catch (ArgumentException e)

@@ -174,9 +174,6 @@ namespace ShurikenClient.Properties {
         public static string SendNetWorkFileError {
             get { return ResourceManager.GetString("SendNetWorkFileError", resourceCulture); }
         }
-        public static string SettingsWindowExportFolder {
-            get { return ResourceManager.GetString("SettingsWindowExportFolder", resourceCulture); }
-        }
         public static string SettingsWindowLargeMenus {
             get { return ResourceManager.GetString("SettingsWindowLargeMenus", resourceCulture); }
         }
