@@ -178,6 +178,12 @@ namespace CpcpService
             return id;
         }
 
+        /// <summary>"name (n).ext" in the folder: where a file of the same name goes when the name is taken.</summary>
+        internal static string Numbered(string folder, string fileName, int n)
+        {
+            return Path.Combine(folder, Path.GetFileNameWithoutExtension(fileName) + " (" + n + ")" + Path.GetExtension(fileName));
+        }
+
         /// <summary>
         /// Claims a target in the folder by creating its .meta; while a file of that name is on its
         /// way or not yet taken (its .meta is there), the next free "name (n).ext" is taken.
@@ -194,7 +200,7 @@ namespace CpcpService
                 }
                 catch (IOException) when (File.Exists(target + ".meta"))
                 {
-                    target = Path.Combine(folder, Path.GetFileNameWithoutExtension(fileName) + " (" + n + ")" + Path.GetExtension(fileName));
+                    target = Numbered(folder, fileName, n);
                 }
             }
         }
@@ -273,7 +279,7 @@ namespace CpcpService
                         Directory.CreateDirectory(saveFolder);
                         string saved = Path.Combine(saveFolder, Path.GetFileName(target));
                         for (int n = 2; File.Exists(saved); n++)
-                            saved = Path.Combine(saveFolder, Path.GetFileNameWithoutExtension(target) + " (" + n + ")" + Path.GetExtension(target));
+                            saved = Cpcp.Numbered(saveFolder, Path.GetFileName(target), n);
                         File.Move(target, saved);
                         File.Delete(meta);
                         m_started.Remove(target);
