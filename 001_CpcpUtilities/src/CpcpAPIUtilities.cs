@@ -123,8 +123,9 @@ namespace CpcpUtilities
             if (!File.Exists(filePathAndName))
             {
                 // File doesn't exist. See if we can create it.
+                // A bare file name has no directory part: it is created in the current directory.
                 string dirName = Path.GetDirectoryName(filePathAndName);
-                if (!Directory.Exists(dirName))
+                if (dirName != string.Empty && !Directory.Exists(dirName))
                 {
                     // Directory doesn't exist either. We can't recover.
                     throw new ArgumentException("Specified file path does not exist.");
@@ -714,10 +715,11 @@ namespace CpcpUtilities
                 // Backslashes and single quotes are escaped because the id is placed inside a
                 // quoted WQL string literal.
                 string escapedAdapterId = (adapterId ?? "").Replace("\\", "\\\\").Replace("'", "\\'");
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(
                     @"root\CIMV2",
-                    "SELECT * FROM Win32_NetworkAdapterConfiguration WHERE SettingID = '" + escapedAdapterId + "'");
-                foreach (ManagementObject queryObj in searcher.Get())
+                    "SELECT * FROM Win32_NetworkAdapterConfiguration WHERE SettingID = '" + escapedAdapterId + "'"))
+                using (ManagementObjectCollection results = searcher.Get())
+                foreach (ManagementObject queryObj in results)
                 {
                     if (queryObj["IPAddress"] != null)
                     {

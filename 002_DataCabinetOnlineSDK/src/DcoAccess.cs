@@ -497,61 +497,64 @@ namespace DataCabinetOnlineSDK {
         public DcoResponse.ResCode Login()
         {
             DcoResponse.ResCode retCode = DcoResponse.ResCode.E_SYSTEM;
-            logger.Info(MethodBase.GetCurrentMethod().Name + ":START");
-
-            NameValueCollection nvc = new NameValueCollection();
-
-            nvc.Add(TENANT_ID, user.TenantID);
-            nvc.Add(LOGIN_NAME, user.UserID);
-            nvc.Add(PASSWORD, user.Password);
-            nvc.Add(APPVER, sdkVersion);
-            nvc.Add(DEVICE_ID, user.sDeviceID);
-            nvc.Add(VENDOR_KEY, user.sVendorKey);
-
-            XmlDocument loginDoc = new XmlDocument();
-            try
+            lock (syncObject)
             {
-                // The proxy is applied to wc only during Login. Other calls on the same wc rely on
-                // it still being set, while UploadFiles applies the proxy to each request it
-                // creates.
-                if (proxy != null)
+                logger.Info(MethodBase.GetCurrentMethod().Name + ":START");
+
+                NameValueCollection nvc = new NameValueCollection();
+
+                nvc.Add(TENANT_ID, user.TenantID);
+                nvc.Add(LOGIN_NAME, user.UserID);
+                nvc.Add(PASSWORD, user.Password);
+                nvc.Add(APPVER, sdkVersion);
+                nvc.Add(DEVICE_ID, user.sDeviceID);
+                nvc.Add(VENDOR_KEY, user.sVendorKey);
+
+                XmlDocument loginDoc = new XmlDocument();
+                try
                 {
-                    if (proxy.UseSystemProxy)
+                    // The proxy is applied to wc only during Login. Other calls on the same wc rely on
+                    // it still being set, while UploadFiles applies the proxy to each request it
+                    // creates.
+                    if (proxy != null)
                     {
-                        wc.Proxy = WebRequest.GetSystemWebProxy();
+                        if (proxy.UseSystemProxy)
+                        {
+                            wc.Proxy = WebRequest.GetSystemWebProxy();
+                        }
+                        else
+                        {
+                            wc.Proxy = proxy;
+                        }
                     }
-                    else
+                    retCode = restRequest(Method.POST, baseUrl + LOGIN, nvc, loginDoc);
+                    if (retCode == DcoResponse.ResCode.SUCCESS)
                     {
-                        wc.Proxy = proxy;
+                        // The session ID kept here is sent explicitly by Logout, Delete, Download and
+                        // Upload. Other calls rely only on the cookies in the shared CookieContainer.
+                        sessionId = getNodeInnerText(loginDoc, ROOT, SESSION_ID);
+                        user.IsAdministrator = getNodeInnerData2bool(loginDoc, ROOT, CHECK_ADMIN);
+                        user.interval = getNodeInnerData2UInt64(loginDoc, ROOT, INTERVAL);
+                        user.queueCount = getNodeInnerData2UInt64(loginDoc, ROOT, MAX_QUEUE);
                     }
                 }
-                retCode = restRequest(Method.POST, baseUrl + LOGIN, nvc, loginDoc);
-                if (retCode == DcoResponse.ResCode.SUCCESS)
+                catch (System.Net.WebException e)
                 {
-                    // The session ID kept here is sent explicitly by Logout, Delete, Download and
-                    // Upload. Other calls rely only on the cookies in the shared CookieContainer.
-                    sessionId = getNodeInnerText(loginDoc, ROOT, SESSION_ID);
-                    user.IsAdministrator = getNodeInnerData2bool(loginDoc, ROOT, CHECK_ADMIN);
-                    user.interval = getNodeInnerData2UInt64(loginDoc, ROOT, INTERVAL);
-                    user.queueCount = getNodeInnerData2UInt64(loginDoc, ROOT, MAX_QUEUE);
+                    retCode = DcoResponse.ResCode.E_CONNECTION;
                 }
-            }
-            catch (System.Net.WebException e)
-            {
-                retCode = DcoResponse.ResCode.E_CONNECTION;
-            }
-            // occur internal error
-            catch (Exception e)
-            {
-                retCode = DcoResponse.ResCode.E_SYSTEM;
-            }
-            finally
-            {
-                // Every operation disposes the shared WebClient when it finishes, and the next
-                // operation still uses the same instance. The cookie container and event handlers
-                // stay attached.
-                wc.Dispose();
-                logger.Info(MethodBase.GetCurrentMethod().Name + ":END,  retCode = " + retCode);
+                // occur internal error
+                catch (Exception e)
+                {
+                    retCode = DcoResponse.ResCode.E_SYSTEM;
+                }
+                finally
+                {
+                    // Every operation disposes the shared WebClient when it finishes, and the next
+                    // operation still uses the same instance. The cookie container and event handlers
+                    // stay attached.
+                    wc.Dispose();
+                    logger.Info(MethodBase.GetCurrentMethod().Name + ":END,  retCode = " + retCode);
+                }
             }
             return retCode;
         }
@@ -658,12 +661,15 @@ namespace DataCabinetOnlineSDK {
 
             // The order is stored in a field because GetFolderInfo(path) reads it from there. It
             // is put back to NU afterwards so that later calls without an order use the standard
-            // sort.
-            this.order = order;
+            // sort. The lock keeps another call's order out in between.
+            lock (syncObject)
+            {
+                this.order = order;
 
-            retCode = GetFolderInfo(path);
-            
-            this.order = Order.NU;
+                retCode = GetFolderInfo(path);
+
+                this.order = Order.NU;
+            }
             return retCode;
         }
 
@@ -822,8 +828,8 @@ namespace DataCabinetOnlineSDK {
                         try
                         {
                             // The format is "yyyy/MM/dd HH:mm:ss", for example "2012/12/20
-                            // 10:25:36". The null provider means the current culture is used.
-                            pDate = DateTime.ParseExact(pNode.InnerText, DATETIME_FORMAT, null);
+                            // 10:25:36", whatever the current culture's date separator.
+                            pDate = DateTime.ParseExact(pNode.InnerText, DATETIME_FORMAT, CultureInfo.InvariantCulture);
                         }
                         catch (FormatException e)
                         {
@@ -1824,8 +1830,9 @@ namespace DataCabinetOnlineSDK {
                 bool bRetVal = false;
                 if (method == Method.POST)
                 {
-                    // For POST the parameters go in the form body via UploadValues. For GET they
-                    // go on the query string.
+                    // For POST the parameters go in the form body via UploadValues, with no query
+                    // string left from an earlier GET. For GET they go on the query string.
+                    wc.QueryString = new NameValueCollection();
                     responseData = wc.UploadValues(path, ps);
                 }
                 else

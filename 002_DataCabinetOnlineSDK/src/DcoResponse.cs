@@ -32,11 +32,25 @@ namespace DataCabinetOnlineSDK
 
             switch (code)
             {
-                // Zero is the only input that yields SUCCESS; negative client-side codes such as
-                // -1 or -5 are not listed and fall to RE_ETC, so E_SYSTEM, E_CONNECTION,
-                // E_CANCELLDED, E_PROGRESS and E_SEVER_MAINTENANCE never come out of this method.
+                // Zero is the only input that yields SUCCESS; the client-side codes -1 to -5 give
+                // their own members.
                 case 0:
                     ercode = ResCode.SUCCESS;
+                    break;
+                case -1:
+                    ercode = ResCode.E_SYSTEM;
+                    break;
+                case -2:
+                    ercode = ResCode.E_CONNECTION;
+                    break;
+                case -3:
+                    ercode = ResCode.E_CANCELLDED;
+                    break;
+                case -4:
+                    ercode = ResCode.E_PROGRESS;
+                    break;
+                case -5:
+                    ercode = ResCode.E_SEVER_MAINTENANCE;
                     break;
                 // 40000 is listed explicitly but lands on the same value as the default branch, so
                 // removing this case would not change the result.

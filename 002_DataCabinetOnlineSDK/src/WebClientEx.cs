@@ -91,13 +91,12 @@ namespace DataCabinetOnlineSDK
                 catch (Exception)
                 {
                     // A failed request leaves Response as null rather than the previous response,
-                    // so a stale value is never left behind.
+                    // so a stale value is never left behind; the exception reaches the caller.
                     this.Response = null;
+                    throw;
                 }
 
-            // A second request-response call is made on the same request object; its exceptions
-            // are not caught and reach the caller.
-            return base.GetWebResponse(request);
+            return this.Response;
         }
 
 
@@ -114,18 +113,17 @@ namespace DataCabinetOnlineSDK
 
                 try
                 {
-                    // This synchronous call sits inside the asynchronous override; failures are
-                    // swallowed and only clear Response.
-                    this.Response = base.GetWebResponse(httpWebRequest);
+                    // The async result is completed by the base class.
+                    this.Response = base.GetWebResponse(httpWebRequest, result);
                 }
                 catch (Exception)
                 {
+                    // Its exceptions propagate to the caller.
                     this.Response = null;
+                    throw;
                 }
 
-            // The async result is completed by the base class and its exceptions propagate to the
-            // caller.
-            return base.GetWebResponse(request, result);
+            return this.Response;
         }
 
         /// <summary>

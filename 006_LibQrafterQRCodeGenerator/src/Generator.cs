@@ -41,7 +41,7 @@ namespace LibQrafterQRCodeGenerator
         {
             //Config for the WIFI
             string info = "WIFI:S:";
-            info += szSSID + ";";
+            info += Escape(szSSID) + ";";
             // A netType outside the three named values adds no T or P field, leaving only the
             // SSID.
             switch (netType)
@@ -54,15 +54,21 @@ namespace LibQrafterQRCodeGenerator
                     break;
                 case NetworkType.eNetTypeWep:
                     info += "T:WEP;";
-                    info += string.Format("P:{0};;", szPassword);
+                    info += string.Format("P:{0};;", Escape(szPassword));
                     break;
                 case NetworkType.eNetTypeWPAWPA2:
                     // The single WPA tag is used for both WPA and WPA2 networks.
                     info += "T:WPA;";
-                    info += string.Format("P:{0};;", szPassword);
+                    info += string.Format("P:{0};;", Escape(szPassword));
                     break;
             }
             return QRCodeGenerate(imagePath, info, c_defaultSize);
+        }
+
+        // The Wi-Fi payload's special characters \ ; , : and " are escaped with a backslash.
+        private static string Escape(string value)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(value ?? "", @"[\\;,:""]", @"\$0");
         }
 
         public static bool QRCodeGenerate(string imagePath, string codes, int nSize)
@@ -73,9 +79,8 @@ namespace LibQrafterQRCodeGenerator
             {
                 System.DotNetBarcode barcode = new System.DotNetBarcode(System.DotNetBarcode.Types.QRCode);
                 barcode.SaveFileType = System.DotNetBarcode.SaveFileTypes.Png;
-                // The width is always c_defaultSize and nSize sets only the height, so URL codes
-                // come out 148 wide by 96 high.
-                barcode.Save(codes, imagePath, c_defaultSize, nSize);
+                // The image is nSize square.
+                barcode.Save(codes, imagePath, nSize, nSize);
                 return true;
             }
             catch (System.Exception)
@@ -85,8 +90,8 @@ namespace LibQrafterQRCodeGenerator
         }
 
         /// <summary>
-        /// Because this is a writable static, assigning it changes the width of every image saved
-        /// afterwards, and the height of Wi-Fi images.
+        /// Because this is a writable static, assigning it changes the size of every Wi-Fi image
+        /// saved afterwards.
         /// </summary>
         public static int c_defaultSize = 148;   // Qr Code default size is 148 x 148
     }

@@ -95,8 +95,7 @@ namespace PrintPPT
             // 制御用セマフォを取得して制御用ミューテックスに問い合わせて続行するかを確認する
             if (!isContinue)
             {
-                // Any failure while waiting leaves isContinue false, so nothing is printed but
-                // exit code 0 is still returned.
+                // A failure while waiting goes on as TDL_EXEC_CONTINUE_IF_SEMAPHORE_NOT_FOUND says.
                 try
                 {
                     // The wait has no timeout and blocks until the host frees a semaphore slot.
@@ -109,9 +108,22 @@ namespace PrintPPT
                     if (!cancelMutex.WaitOne(0))
                         isContinue = true;
                     else
+                    {
+                        // The zero wait took the mutex: it is given back before it is closed.
+                        cancelMutex.ReleaseMutex();
                         isContinue = true;
+                    }
                 }
-                catch { }
+                catch (AbandonedMutexException)
+                {
+                    // The wait took over a mutex that its holder abandoned.
+                    cancelMutex.ReleaseMutex();
+                    isContinue = true;
+                }
+                catch
+                {
+                    isContinue = TDL_EXEC_CONTINUE_IF_SEMAPHORE_NOT_FOUND;
+                }
             }
 
             // ミューテックスははなっておく

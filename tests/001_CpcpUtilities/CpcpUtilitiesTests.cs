@@ -20,7 +20,7 @@ namespace Tests.CpcpUtilitiesPart
         }
 
         [Fact]
-        public void CheckFileAccess_CreatesThenFindsFile_AndRefusesMissingFolder()
+        public void CheckFileAccess_CreatesThenFindsFile_TakesABareName_AndRefusesMissingFolder()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
             try
@@ -29,6 +29,9 @@ namespace Tests.CpcpUtilitiesPart
                 Assert.Equal(FileUtilities.FileAccessStatus.PRE_EXISTING, FileUtilities.CheckFileAccess(file));
             }
             finally { File.Delete(file); }
+            string bare = Guid.NewGuid() + ".txt";
+            try { Assert.Equal(FileUtilities.FileAccessStatus.CREATED_NEW, FileUtilities.CheckFileAccess(bare)); }
+            finally { File.Delete(bare); }
             Assert.Throws<ArgumentException>(() => FileUtilities.CheckFileAccess(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "a.txt")));
         }
 

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using DataCabinetOnlineSDK;
 using Xunit;
 using Code = DataCabinetOnlineSDK.DcoResponse.ResCode;
@@ -76,6 +80,45 @@ namespace Tests.CabinetPart
             Assert.Equal(new[] { "docs", "b.txt", "a.pdf" }, access.FolderList.Select(f => f.name));
             Assert.Equal(Code.RE_OBJECT, access.GetFolderInfo("/missing"));
             Assert.Empty(access.FolderList);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
+            try { Assert.Equal(Code.SUCCESS, access.GetFolderInfo("/docs")); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal(File.GetLastWriteTime(Local("docs/b.txt")).ToString("yyyyMMddHHmmss"), access.FolderList[2].updateDateTime.ToString("yyyyMMddHHmmss"));
+        }
+
+        [Fact]
+        public void Post_AfterAListing_CarriesNoQueryString()
+        {
+            var listener = new HttpListener();
+            int other = FreePort();
+            listener.Prefixes.Add("http://127.0.0.1:" + other + "/");
+            listener.Start();
+            var urls = new ConcurrentQueue<string>();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    try
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        urls.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery);
+                        byte[] answer = Encoding.UTF8.GetBytes("<response><retCode>0</retCode><result/></response>");
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
+                    catch (Exception) { return; }
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                var recorded = new DcoAccess("tenant", "user", "secret");
+                recorded.setUri("http://127.0.0.1:" + other + "/cabinet/rest/");
+                recorded.GetFolderInfo("/docs");
+                Assert.Equal(Code.SUCCESS, recorded.MakeFolder("/", "new"));
+                Assert.Contains("POST /cabinet/rest/Makefolder", urls);
+            }
+            finally { listener.Close(); }
         }
 
         [Fact]
@@ -159,6 +202,8 @@ namespace Tests.CabinetPart
         {
             Assert.Equal(Code.RE_OBJECT_OVERLAP, DcoResponse.getResCode(40005));
             Assert.Equal(Code.RE_ETC, DcoResponse.getResCode(40017));
+            Assert.Equal(Code.E_CONNECTION, DcoResponse.getResCode(-2));
+            Assert.Equal(Code.E_SEVER_MAINTENANCE, DcoResponse.getResCode(-5));
             Assert.Equal("An item with the same name already exists.", DcoResponse.ToMessage(Code.RE_OBJECT_OVERLAP));
             Assert.Equal(DcoResponse.ToMessage(Code.E_SYSTEM), DcoResponse.ToMessage(Code.E_PROGRESS));
         }

@@ -21,11 +21,11 @@ namespace Tests.QrCodePart
         }
 
         [Fact]
-        public void UrlCode_DecodesToUrl_148By96()
+        public void UrlCode_DecodesToUrl_96Square()
         {
             string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
             Assert.True(Generator.QRaterQRCodeGererate(png, "http://example.test/page"));
-            Assert.Equal("http://example.test/page", Decode(png, 148, 96));
+            Assert.Equal("http://example.test/page", Decode(png, 96, 96));
         }
 
         [Theory]
@@ -38,6 +38,14 @@ namespace Tests.QrCodePart
             string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
             Assert.True(Generator.QRaterQRCodeGererate(png, "home", type, "pw"));
             Assert.Equal(payload, Decode(png, 148, 148));
+        }
+
+        [Fact]
+        public void WifiCode_EscapesSpecialCharacters()
+        {
+            string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            Assert.True(Generator.QRaterQRCodeGererate(png, "my;net", Generator.NetworkType.eNetTypeWPAWPA2, @"a:b,c\d""e"));
+            Assert.Equal(@"WIFI:S:my\;net;T:WPA;P:a\:b\,c\\d\""e;;", Decode(png, 148, 148));
         }
 
         [Fact]

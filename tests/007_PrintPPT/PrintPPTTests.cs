@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -37,6 +38,37 @@ namespace Tests.PrintPPTPart
             Assert.Equal(4, Run(bad, "CUPS-PDF"));
         }
 
+        /// <summary>Runs Main on a thread of this process, where the test holds the host's semaphore and mutex.</summary>
+        private static int RunUnderHost(params string[] args)
+        {
+            MethodInfo main = Type.GetType("PrintPPT.Program, PrintPPT").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            int code = -100;
+            var thread = new Thread(() => code = (int)main.Invoke(null, new object[] { args }));
+            thread.Start();
+            thread.Join();
+            return code;
+        }
+
+        [Fact]
+        public void UnderTheHost_TheCancelMutexIsGivenBack_AndAnAbandonedOneDoesNotStopTheJob()
+        {
+            string bad = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pptx");
+            File.WriteAllText(bad, "not a presentation");
+            using (var semaphore = new Semaphore(1, 1, "SHURIKEN{E5186F9F-D5EB-48E3-A645-D527A563C1CA}"))
+            using (var mutex = new Mutex(false, "SHURIKEN{D937FDDA-05A9-4F74-A520-AF7F6B0EA181}"))
+            {
+                Assert.Equal(4, RunUnderHost(bad, "CUPS-PDF"));
+                Assert.True(mutex.WaitOne(0));
+                mutex.ReleaseMutex();
+                var holder = new Thread(() => mutex.WaitOne());
+                holder.Start();
+                holder.Join();
+                Assert.Equal(4, RunUnderHost(bad, "CUPS-PDF"));
+                Assert.True(mutex.WaitOne(0));
+                mutex.ReleaseMutex();
+            }
+        }
+
         [Fact]
         public void Deck_PrintsToPdfQueue()
         {
@@ -53,8 +85,12 @@ namespace Tests.PrintPPTPart
                 pdf = Directory.Exists(outDir) ? Directory.GetFiles(outDir, name + "*.pdf").FirstOrDefault() : null;
             }
             Assert.NotNull(pdf);
-            Thread.Sleep(500);
             byte[] bytes = File.ReadAllBytes(pdf);
+            for (int i = 0; i < 100 && !System.Text.Encoding.ASCII.GetString(bytes).TrimEnd().EndsWith("%%EOF"); i++)
+            {
+                Thread.Sleep(200);
+                bytes = File.ReadAllBytes(pdf);
+            }
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(bytes, 0, 4));
             Assert.True(bytes.Length > 1000);
         }
