@@ -41,10 +41,11 @@ namespace pellaNex
         private string m_strPid = string.Empty;
         private string m_strTempFolderPath = string.Empty;                          // テンポラリファイル格納フォルダ
         /// <summary>
-        /// Set only by pellaNex_ProgressEvent. pellaNex_Execute waits on it after Fin, so the job
-        /// ends only once an event has reported an end status or an error.
+        /// Set by pellaNex_ProgressEvent on the library's thread. pellaNex_Execute clears it and
+        /// waits on it after Fin, so the job ends only once an event has reported an end status or
+        /// an error.
         /// </summary>
-        private bool m_Finflg;
+        private volatile bool m_Finflg;
         /// <summary>
         /// When true, the library's error code in m_ErrorCode replaces the return value of
         /// pellaNex_Execute.
@@ -440,6 +441,9 @@ namespace pellaNex
                 // pellaNex_SetParam is caught and returned as 1 instead of propagating to the
                 // caller.
                 pellaNex_SetParam();
+                // A run on this instance starts without the end or error of an earlier one.
+                m_Finflg = false;
+                m_EventError = false;
                 // The library fills jobHandler during Execute. Fin needs that value to close the
                 // same job.
                 rc = m_sdss.Execute(m_strInputFilePath, m_strOutFilePath, m_strTempFolderPath, m_inputParams, ref jobHandler);

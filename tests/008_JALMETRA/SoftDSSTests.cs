@@ -176,6 +176,11 @@ namespace Tests.SoftDSSPart
             Assert.Throws<SoftDSSException>(() => dss.Params = new CommonParams { sValOverSizeLeftCrop = 65 });
             Assert.Throws<SoftDSSException>(() => dss.Params = new CommonParams { ucLevelSidMeaningIndicator = 0 });
             dss.Params = new CommonParams { ucModeCicComp = 75, ucModeCropping = 9, ucLevelSidMeaningIndicator = 12 };
+            // as on a machine without .NET 4.0: only single-process mode is taken
+            typeof(SoftDSS).GetField("m_NetFramework40Installed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(dss, false);
+            Assert.Throws<SoftDSSException>(() => dss.UseManyProcess = 1);
+            dss.UseManyProcess = 0;
+            Assert.Equal(0, dss.UseManyProcess);
         }
     }
 }

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Tests.PellaNexPart
 {
+    [Collection("process environment")]
     public class PellaNexTests
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "pellanex-" + Guid.NewGuid().ToString("N"));
@@ -55,7 +56,8 @@ namespace Tests.PellaNexPart
             Assert.Equal(0, Run(Image("in.jpg", 200, 100), output, "2", "0", "0", "100", "0", "0", "100", "100", "100", "Model", "1.0", "9999"));
             using (var pdf = PdfReader.Open(output, PdfDocumentOpenMode.Import))
                 Assert.Equal(1, pdf.PageCount);
-            Assert.EndsWith("[SUCCESS][pellaNex]Main Success", Log()[Log().Length - 2]);
+            // the last event's own lines may still come after Main's
+            Assert.EndsWith("[SUCCESS][pellaNex]Main Success", Log().Last(l => l.Contains("[pellaNex]Main ")));
         }
 
         [Fact]
@@ -84,6 +86,25 @@ namespace Tests.PellaNexPart
         public void NonNumberCorner_ExitWith1()
         {
             Assert.Equal(1, Run(Image("in.jpg", 10, 10), Path.Combine(folder, "o.pdf"), "1", "a", "0", "1", "0", "0", "1", "1", "1", "Model", "1.0", "1"));
+        }
+
+        [Fact]
+        public void SecondRun_OnOneInstance_GivesItsOwnResult()
+        {
+            string saved = Environment.GetEnvironmentVariable("TEMP");
+            Environment.SetEnvironmentVariable("TEMP", folder);
+            try
+            {
+                string input = Path.Combine(folder, "again.jpg");
+                File.WriteAllText(input, "not an image");
+                // made off xunit's synchronization context, which would wait for the engine's worker to end
+                var job = System.Threading.Tasks.Task.Run(() => new global::pellaNex.pellaNex(input, Path.Combine(folder, "again.pdf"), "1", "Model", "1.0", "1", "[test] ")).Result;
+                Assert.NotEqual(0, job.pellaNex_Execute());
+                Image("again.jpg", 40, 30);
+                Assert.Equal(0, job.pellaNex_Execute());
+                Assert.True(File.Exists(Path.Combine(folder, "again.pdf")));
+            }
+            finally { Environment.SetEnvironmentVariable("TEMP", saved); }
         }
 
         [Fact]

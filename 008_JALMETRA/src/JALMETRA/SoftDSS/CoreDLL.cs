@@ -11,6 +11,7 @@ namespace JALMETRA.SoftDSS
     unsafe partial class CoreDLL : IDisposable
     {
         private static CoreDLL m_instance = null;
+        private static readonly object m_instanceLock = new object();
 
         public string m_strTempFolderBackupPath;
 
@@ -116,13 +117,17 @@ namespace JALMETRA.SoftDSS
 
         public static CoreDLL GetInstance()
         {
-            // The instance is created on first call, and the same one is returned afterwards.
-            if (m_instance == null)
+            // The instance is created on first call, and the same one is returned afterwards, also
+            // to threads that ask at the same time.
+            lock (m_instanceLock)
             {
-                m_instance = new CoreDLL();
-            }
+                if (m_instance == null)
+                {
+                    m_instance = new CoreDLL();
+                }
 
-            return m_instance;
+                return m_instance;
+            }
         }
 
         public UInt32 MaxJobQueue
@@ -1086,7 +1091,11 @@ namespace JALMETRA.SoftDSS
                 {
                     dirPath = Path.GetFileName(dirs[i]);
                     destDirPath = Path.Combine(destinationCopyPageDirPath, dirPath);
-                    singlePageCopy(destDirPath, dirs[i]);
+                    int ret = singlePageCopy(destDirPath, dirs[i]);
+                    if (0 != ret)
+                    {
+                        return ret;
+                    }
                 }
             }
             return 0;
@@ -1410,11 +1419,11 @@ namespace JALMETRA.SoftDSS
             string[] previewfiles = getFilesInNameOrder(getPreviewImageDir(pJobParam));
 
             // The file for the page is found by its position in the listing. If the removal
-            // reports failure, 0 is returned and no renumbering happens.
+            // reports failure, its code is returned and no renumbering happens.
             nRet = singlePageFileRemove(previewfiles[(targetPageNum - 1)]);
             if (0 != nRet)
             {
-                return 0;
+                return nRet;
             }
             // The last page (nIndexNumTmp + 1) leaves no gap, so only earlier pages trigger a
             // renumber.
@@ -1466,6 +1475,10 @@ namespace JALMETRA.SoftDSS
             }
 
             ret = singlePageFileRemove(sourceFiles[(sourcePageNum - 1)]);
+            if (0 != ret)
+            {
+                return ret;
+            }
             // The source job is renumbered only when the removed page was not the last one
             // (nIndexNumTmp + 1).
             if (sourcePageNum != (pSourceJobParam->nIndexNumTmp + 1))
@@ -1514,11 +1527,11 @@ namespace JALMETRA.SoftDSS
             string destinationJobPreviewImageDir = getPreviewImageDir(pDestinationJobParam);
 
             // The gap at the destination is opened first, and the destination folder is listed
-            // only afterwards. A failed shift returns 0 here, not the error.
+            // only afterwards. A failed shift returns its error.
             ret = renameBackFile(destinationPageNum, pDestinationJobParam);
             if (0 != ret)
             {
-                return 0;
+                return ret;
             }
 
             sourceFiles = getFilesInNameOrder(sourceJobPreviewImageDir);
@@ -1549,7 +1562,7 @@ namespace JALMETRA.SoftDSS
                 ret = renameBackFile(destinationPageNum, pJobParam);
                 if (0 != ret)
                 {
-                    return 0;
+                    return ret;
                 }
                 // When the source comes before the destination, shifting pages destination and up
                 // does not move the source. The source index therefore still points at the same
@@ -1710,6 +1723,11 @@ namespace JALMETRA.SoftDSS
                                     ++cnt;
                                     Thread.Sleep(20);
                                 }                            
+                                // An input still there after the retries was not backed up.
+                                if (File.Exists(inFilename))
+                                {
+                                    ret = 5;
+                                }
                             }
                             break;
                     }

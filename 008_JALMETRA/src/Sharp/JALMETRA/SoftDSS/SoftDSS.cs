@@ -259,11 +259,9 @@ namespace Sharp.JALMETRA.SoftDSS
             set
             {
                 CoreDLL obj = m_coreDLL;
-                // The test reads the value already stored in the core DLL, not the new one. While
-                // that value is 0, any byte is accepted. Once it is non-zero, every further write,
-                // including a write back to 0, needs m_NetFramework40Installed. The new value
-                // itself is not range checked.
-                if (obj != null && (0u == obj.UseManyProcess || m_NetFramework40Installed))
+                // 0 is always accepted; any other value needs m_NetFramework40Installed. The new
+                // value itself is not range checked.
+                if (obj != null && (0 == value || m_NetFramework40Installed))
                 {
                     m_coreDLL.UseManyProcess = value;
                 }
