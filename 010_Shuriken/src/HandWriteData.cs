@@ -225,6 +225,8 @@ namespace Shuriken
         private void WriteObjects(XmlTextWriter writer)
         {
             writer.WriteStartElement("Objects");
+            // The Order section lists the ids of this write only.
+            ObjectIDList.Clear();
 
             int start = 0;
             int i = 0;
@@ -295,8 +297,7 @@ namespace Shuriken
         private void WriteObjectAttribute(XmlTextWriter writer, int id, OneStroke.ObjectType type,
             int x, int y, int width, int height, int color, int thickness, int transparency)
         {
-            // The ids are kept for WriteOrder. They are never cleared, so a second Write repeats
-            // earlier ids.
+            // The ids are kept for WriteOrder.
             ObjectIDList.Add(id);
 
             writer.WriteAttributeString("id", id.ToString());

@@ -82,12 +82,16 @@ namespace Shuriken
 			try
 			{
 				// Selecting a user admits them at once. When the selection is cleared,
-				// SelectedIndex is -1, the indexer throws, and the empty catch means nothing
-				// happens.
+				// SelectedIndex is -1, the indexer throws, and nothing happens; a failed logon is
+				// logged.
 				User user = (User)listViewClientInfo.Items[listViewClientInfo.SelectedIndex];
 				ShurikenApp.Current.Service.LogonUser(user);
 			}
-			catch (Exception) { }
+			catch (Exception ex)
+			{
+				if (listViewClientInfo.SelectedIndex >= 0)
+					ShurikenApp.Log(LogLevel.Error, "RequiredConnect", "LogonUser failed: " + ex.Message);
+			}
 		}
 
 		private void Title_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

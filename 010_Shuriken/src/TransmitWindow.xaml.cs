@@ -256,9 +256,12 @@ namespace Shuriken
             {
                 try
                 {
-                    Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(fileName);
-                    System.Windows.Media.ImageSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(icon.Handle, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                    this.imageSelectFile.Source = source;
+                    // The bitmap source copies the icon, so the icon and its handle go at once.
+                    using (Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(fileName))
+                    {
+                        System.Windows.Media.ImageSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(icon.Handle, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        this.imageSelectFile.Source = source;
+                    }
                 }
                 catch (Exception)
                 {

@@ -49,7 +49,7 @@ namespace ShurikenClient
             {
                 FilterLevel = LogLevel.Warning;
             }
-            else if (filter <= 4)
+            else
             {
                 FilterLevel = LogLevel.Error;
             }

@@ -189,8 +189,8 @@ namespace ShurikenClient
             Thread thread = new Thread(() =>
             {
                 CpcpAPI.ApplicationMetadata metadata = this.Cpcp.GetApplicationMetadata(senderHandle);
-                // If no metadata comes back, the sender is never registered, and any file it sends
-                // is left out of the list.
+                // If no metadata comes back, the sender is never registered, and its files are
+                // listed without a name or avatar.
                 if (metadata == null)
                 {
                     return;
@@ -198,17 +198,21 @@ namespace ShurikenClient
 
                 int avatarId = ShurikenClientCpcp.ConvertAvatarID(metadata.customMetadata);
 
-                if (!this.FileSenders.ContainsKey(senderHandle))
+                // The receive callbacks read FileSenders on the window's thread.
+                lock (this.FileSenders)
                 {
-                    this.FileSenders.Add(senderHandle, new Sender
-                        (metadata.customDeviceName, senderHandle, avatarId));
-                }
-                else
-                {
-                    // When the same handle registers again, its entry is replaced, so later rows
-                    // use the newest name and avatar.
-                    this.FileSenders[senderHandle] = new Sender
-                        (metadata.customDeviceName, senderHandle, avatarId);
+                    if (!this.FileSenders.ContainsKey(senderHandle))
+                    {
+                        this.FileSenders.Add(senderHandle, new Sender
+                            (metadata.customDeviceName, senderHandle, avatarId));
+                    }
+                    else
+                    {
+                        // When the same handle registers again, its entry is replaced, so later rows
+                        // use the newest name and avatar.
+                        this.FileSenders[senderHandle] = new Sender
+                            (metadata.customDeviceName, senderHandle, avatarId);
+                    }
                 }
             });
             thread.Start();
@@ -233,9 +237,15 @@ namespace ShurikenClient
                     this.AnnotaionText.Visibility = Visibility.Hidden;
 
                     // 上レイヤーの情報を取得
-                    if (!this.FileSenders.TryGetValue(senderHandle, out Sender sender))
+                    // A sender whose metadata hasn't come yet gets its file listed without a name
+                    // or avatar.
+                    Sender sender;
+                    lock (this.FileSenders)
                     {
-                        return;
+                        if (!this.FileSenders.TryGetValue(senderHandle, out sender))
+                        {
+                            sender = new Sender("", senderHandle, 0);
+                        }
                     }
 
                     // 上レイヤーの情報から送信ファイルの情報を作成する

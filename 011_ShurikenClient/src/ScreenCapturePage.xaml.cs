@@ -176,9 +176,9 @@ namespace ShurikenClient {
                 BitmapEncoder encoder = new JpegBitmapEncoder();
                 if (encoder != null) {
                     encoder.Frames.Add(BitmapFrame.Create(renderBitmap));
-                    Stream fs = System.IO.File.Create(filePath);
-                    encoder.Save(fs);
-                    fs.Close();
+                    using (Stream fs = System.IO.File.Create(filePath)) {
+                        encoder.Save(fs);
+                    }
                 }
             }
             catch {
@@ -564,9 +564,9 @@ namespace ShurikenClient {
                 return;
             }
 
-            // Only file paths are taken from the copy, so the PDF gets a snapshot of the history
-            // in display order.
-            List<HistoryImage> copyimages = new List<HistoryImage>(Histories);
+            // The copy is made on the page's thread, which owns the history, and only file paths
+            // are taken from it, so the PDF gets a snapshot of the history in display order.
+            List<HistoryImage> copyimages = this.Dispatcher.Invoke(() => new List<HistoryImage>(Histories));
             List<string> filepath = new List<string>();
             foreach (HistoryImage history in copyimages)
             {
@@ -641,13 +641,19 @@ namespace ShurikenClient {
             Settings set = SettingsUtils.GetRegValues();
             string dirPath = set.HistoryExportFolderName;
             // Entries are removed from the list before the files move, so the view no longer
-            // points at the old paths.
+            // points at the old paths; an image that can't be moved is listed again and the user
+            // is told.
             List<HistoryImage> copyimages = new List<HistoryImage>(Histories);
             Histories.Clear();
 
             // 履歴ファイルを設定したディレクトリに移動させる
             foreach (HistoryImage history in copyimages) {
-                history.MoveImage(dirPath);
+                if (!history.MoveImage(dirPath)) {
+                    Histories.Add(history);
+                }
+            }
+            if (Histories.Count > 0) {
+                MessageBox.Show(Properties.Resources.CaptureMemoExportError, Properties.Resources.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

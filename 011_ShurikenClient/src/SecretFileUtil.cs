@@ -102,9 +102,9 @@ namespace ShurikenClient
                 {
                     if (System.IO.File.Exists(i.FilePath))
                     {
-                        // Only files whose meeting id differs from meetingId are deleted; files of
-                        // the given meeting stay listed.
-                        if (!meetingId.Equals(i.MeetingId))
+                        // Only files of the given meeting are deleted; files of other meetings stay
+                        // listed.
+                        if (meetingId.Equals(i.MeetingId))
                         {
                             try
                             {

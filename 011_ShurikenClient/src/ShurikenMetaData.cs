@@ -258,11 +258,12 @@ namespace ShurikenClient
                             // appear, the last one wins.
                             if (keyvaluearray.Length == 1)
                             {
-                                // An unknown non-empty type becomes BINARY, while an empty segment
-                                // gives NONE. An empty segment after the MIME type, as in
-                                // "image/png;", can therefore reset it to NONE and make the whole
-                                // line yield null.
-                                mimeType = getMimeType(keyvaluearray[0].Trim());
+                                // An unknown non-empty type becomes BINARY. An empty segment, as
+                                // after "image/png;", leaves the type as it is.
+                                if (keyvaluearray[0].Trim().Length > 0)
+                                {
+                                    mimeType = getMimeType(keyvaluearray[0].Trim());
+                                }
                             }
                             else
                             {

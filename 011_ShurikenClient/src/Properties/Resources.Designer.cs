@@ -33,6 +33,9 @@ namespace ShurikenClient.Properties {
         public static string CaptureMemoPdfSavedError {
             get { return ResourceManager.GetString("CaptureMemoPdfSavedError", resourceCulture); }
         }
+        public static string CaptureMemoExportError {
+            get { return ResourceManager.GetString("CaptureMemoExportError", resourceCulture); }
+        }
         public static string DocumentWindowCancel {
             get { return ResourceManager.GetString("DocumentWindowCancel", resourceCulture); }
         }

@@ -356,9 +356,9 @@ namespace ShurikenClient
 					}
 					catch (Exception)
 					{
-						// Any failure while querying one printer ends the whole search with an
-						// empty string, and the remaining printers are not tried.
-						return "";
+						// A printer that can't be queried is skipped, and the remaining printers
+						// are still tried.
+						continue;
 					}
 				}
 				return "";

@@ -79,16 +79,13 @@ namespace ShurikenClient.SubMenu
                 // taken here as the release or cancel request.
                 case MainWindow.CONTROL_MODE.REQUEST:
                     ret = cp.GetOperation(true);
-                    if (ret.HostState == ShurikenClientCpcp.OperationHostState.onOperation)
-                    {
-                        this.ControlMode = MainWindow.CONTROL_MODE.CONTROLABLE;
-                    }
-                    else if (ret.HostState == ShurikenClientCpcp.OperationHostState.disallow)
+                    if (ret.HostState == ShurikenClientCpcp.OperationHostState.disallow)
                     {
                         this.ControlMode = MainWindow.CONTROL_MODE.DISABLE;
                     }
                     else
                     {
+                        // Also while the host still reports the operation: the release is sent.
                         cp.ReleaseOperation();
                         this.ControlMode = MainWindow.CONTROL_MODE.UNCONTROLABLE;
                     }
